@@ -1,0 +1,6 @@
+using UnityEngine;
+
+class SlotInfo
+{
+    public int _slotItemIndex = 0;
+}
