@@ -1,0 +1,166 @@
+// Stand-in for Unity's camera, rendering, audio, animation and particle components and assets.
+// Nothing is drawn or heard: each keeps its state (playing, volume, mute, current animation) for the code to read.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+
+    public class Camera : Behaviour
+    {
+        public float fieldOfView = 60f;
+        public float nearClipPlane = 0.3f, farClipPlane = 1000f;
+        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
+        public Color backgroundColor;
+        public float depth;
+        public bool orthographic;
+        public float aspect => Screen.width / (float)Screen.height;
+        public static Camera main =>
+            Engine.Objects.Where(g => g.activeInHierarchy && g.tag == "MainCamera").SelectMany(g => g._components.OfType<Camera>()).FirstOrDefault(c => c.enabled);
+
+        public Vector3 WorldToViewportPoint(Vector3 world)
+        {
+            Vector3 local = Quaternion.Inverse(transform.rotation) * (world - transform.position);
+            float f = 1f / (float)System.Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+            if (System.Math.Abs(local.z) < 1e-6f) local.z = 1e-6f;
+            float x = local.x * f / aspect / local.z, y = local.y * f / local.z;
+            return new Vector3(x * 0.5f + 0.5f, y * 0.5f + 0.5f, local.z);
+        }
+        public Vector3 WorldToScreenPoint(Vector3 world)
+        {
+            Vector3 v = WorldToViewportPoint(world);
+            return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
+        }
+        public Ray ScreenPointToRay(Vector3 screen)
+        {
+            float t = (float)System.Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+            float x = (screen.x / Screen.width * 2 - 1) * t * aspect, y = (screen.y / Screen.height * 2 - 1) * t;
+            return new Ray(transform.position, transform.rotation * new Vector3(x, y, 1));
+        }
+    }
+
+    public enum LightType { Spot, Directional, Point }
+    public class Light : Behaviour
+    {
+        public float intensity = 1f;
+        public Color color = Color.white;
+        public LightType type = LightType.Directional;
+    }
+
+    public class Texture : Object { public int width, height; }
+    public class Texture2D : Texture { }
+    public class Sprite : Object { }
+    public class Font : Object { }
+    public class Material : Object
+    {
+        public Texture mainTexture;
+        public Color color = Color.white;
+    }
+    public class Mesh : Object { }
+    public class TextAsset : Object
+    {
+        public string text;
+        public byte[] bytes;
+    }
+
+    public class Renderer : Component
+    {
+        bool _enabled = true;
+        public bool enabled { get => _enabled; set => _enabled = value; }
+        Material _material;
+        public Material sharedMaterial { get => _material ??= new Material(); set => _material = value; }
+        public Material material { get => sharedMaterial; set => _material = value; }
+    }
+    public class MeshRenderer : Renderer { }
+    public class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh; }
+    public class SpriteRenderer : Renderer
+    {
+        public Sprite sprite;
+        public Color color = Color.white;
+    }
+    public class TrailRenderer : Renderer { public float time = 1f; }
+    public class LineRenderer : Renderer { }
+    public class MeshFilter : Component
+    {
+        public Mesh sharedMesh;
+        public Mesh mesh { get => sharedMesh; set => sharedMesh = value; }
+    }
+
+    public class ParticleSystem : Component
+    {
+        public bool isPlaying { get; private set; }
+        public int emittedCount { get; private set; }
+        public void Play() { isPlaying = true; }
+        public void Play(bool withChildren) { Play(); }
+        public void Stop() { isPlaying = false; }
+        public void Stop(bool withChildren) { Stop(); }
+        public void Clear() { }
+        public void Emit(int count) { emittedCount += count; }
+    }
+    public class ParticleSystemRenderer : Renderer { public float lengthScale = 2f; }
+
+    public class AudioClip : Object { public float length; }
+    public enum AudioRolloffMode { Logarithmic, Linear, Custom }
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip;
+        public bool loop, mute, ignoreListenerPause, ignoreListenerVolume, playOnAwake;
+        public float volume = 1f, pitch = 1f, spatialBlend = 1f, dopplerLevel = 1f, minDistance = 1f, maxDistance = 500f;
+        public AudioRolloffMode rolloffMode;
+        public bool isPlaying { get; private set; }
+        public AudioClip lastOneShot { get; private set; }
+        public void Play() { isPlaying = true; }
+        public void Stop() { isPlaying = false; }
+        public void Pause() { isPlaying = false; }
+        public void PlayOneShot(AudioClip c) { lastOneShot = c; }
+    }
+    public static class AudioListener
+    {
+        public static float volume = 1f;
+        public static bool pause;
+    }
+
+    public enum WrapMode { Default, Once, Loop, PingPong, ClampForever }
+    public class AnimationState
+    {
+        public string name;
+        public float time, speed = 1f, normalizedTime, length = 1f;
+        public WrapMode wrapMode;
+    }
+    public class Animation : Behaviour
+    {
+        readonly Dictionary<string, AnimationState> _states = new Dictionary<string, AnimationState>();
+        public string playing { get; private set; }
+        public AnimationClip clip;
+        public AnimationState this[string name] => _states.TryGetValue(name, out var s) ? s : _states[name] = new AnimationState { name = name };
+        public bool isPlaying => playing != null;
+        public bool Play() { return true; }
+        public bool Play(string name) { playing = name; _ = this[name]; return true; }
+        public void CrossFade(string name) { Play(name); }
+        public void CrossFade(string name, float fade) { Play(name); }
+        public bool IsPlaying(string name) => playing == name;
+        public void Stop() { playing = null; }
+    }
+    public class AnimationClip : Object { }
+    public class Animator : Behaviour
+    {
+        public void SetTrigger(string n) { }
+        public void SetBool(string n, bool v) { }
+        public void Play(string n) { }
+    }
+
+    public static class RenderSettings
+    {
+        public static Material skybox;
+        public static Color fogColor, ambientSkyColor, ambientEquatorColor, ambientGroundColor, ambientLight;
+        public static float fogStartDistance, fogEndDistance, ambientIntensity = 1f;
+        public static bool fog;
+        public static Rendering.AmbientMode ambientMode;
+    }
+}
+
+namespace UnityEngine.Rendering
+{
+    public enum AmbientMode { Skybox, Trilight, Flat, Custom }
+}
