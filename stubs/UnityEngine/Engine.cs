@@ -113,13 +113,16 @@ namespace UnityEngine
             }
         }
 
+        // Assets (materials, sprites, clips...) that a scene references are blank placeholders.
+        static bool IsAsset(Type t) => typeof(Object).IsAssignableFrom(t) && !typeof(Component).IsAssignableFrom(t) && t != typeof(GameObject) && t != typeof(Object);
+
         static bool IsFillable(Type t) =>
-            t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) ||
+            t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) || IsAsset(t) ||
             (t.IsClass && !typeof(Object).IsAssignableFrom(t) && t.GetCustomAttribute<SerializableAttribute>() != null && IsProjectType(t));
 
         static object MakeValue(Component owner, Type t, string name, bool inArray)
         {
-            if (!typeof(Object).IsAssignableFrom(t)) return Activator.CreateInstance(t, true);
+            if (!typeof(Object).IsAssignableFrom(t) || IsAsset(t)) return Activator.CreateInstance(t, true);
             if (typeof(MonoBehaviour).IsAssignableFrom(t) && IsProjectType(t) && !inArray)
             {
                 var existing = _sceneInstances.FirstOrDefault(m => t.IsInstanceOfType(m) && !m._destroyed);

@@ -117,10 +117,13 @@ namespace UnityEngine
     {
         static readonly HttpClient _client = new HttpClient { Timeout = TimeSpan.FromSeconds(5) };
         public string url { get; }
-        public string text { get; private set; } = "";
-        public byte[] bytes { get; private set; } = new byte[0];
-        public string error { get; private set; }
-        public bool isDone { get; private set; }
+        readonly int _frame = Engine.FrameCount;
+        string _text = "", _error;
+        byte[] _bytes = new byte[0];
+        public bool isDone => Engine.FrameCount > _frame;
+        public string text => isDone ? _text : "";
+        public byte[] bytes => isDone ? _bytes : new byte[0];
+        public string error => isDone ? _error : null;
         public float progress => isDone ? 1 : 0;
         public int size => bytes.Length;
         public Dictionary<string, string> responseHeaders { get; } = new Dictionary<string, string>();
@@ -141,13 +144,12 @@ namespace UnityEngine
                         else req.Headers.TryAddWithoutValidation(h.Key, h.Value);
                 if (req.Content != null) req.Content.Headers.TryAddWithoutValidation("Content-Type", contentType);
                 var resp = _client.Send(req);
-                bytes = resp.Content.ReadAsByteArrayAsync().Result;
-                text = Encoding.UTF8.GetString(bytes);
+                _bytes = resp.Content.ReadAsByteArrayAsync().Result;
+                _text = Encoding.UTF8.GetString(_bytes);
                 foreach (var h in resp.Headers.Concat(resp.Content.Headers)) responseHeaders[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-                if (!resp.IsSuccessStatusCode) error = (int)resp.StatusCode + " " + resp.ReasonPhrase;
+                if (!resp.IsSuccessStatusCode) _error = (int)resp.StatusCode + " " + resp.ReasonPhrase;
             }
-            catch (Exception e) { error = e.InnerException?.Message ?? e.Message; }
-            isDone = true;
+            catch (Exception e) { _error = e.InnerException?.Message ?? e.Message; }
         }
         public void Dispose() { }
     }
@@ -208,5 +210,16 @@ namespace UnityEngine
         public static void ShowLeaderboardUI() { Debug.Log("Social.ShowLeaderboardUI"); }
         public static void ShowAchievementsUI() { Debug.Log("Social.ShowAchievementsUI"); }
         public static void ReportProgress(string id, double progress, Action<bool> callback) { callback(false); }
+    }
+}
+
+namespace UnityEngine
+{
+    public static class SystemInfo
+    {
+        // A stable identifier of this machine, as a device id is of a phone.
+        public static string deviceUniqueIdentifier =>
+            BitConverter.ToString(System.Security.Cryptography.SHA1.HashData(Encoding.UTF8.GetBytes(Environment.MachineName))).Replace("-", "").ToLowerInvariant();
+        public static string deviceModel => "Linux";
     }
 }

@@ -178,9 +178,9 @@ public class GameUIController : MonoBehaviour
 				if(waypointLevel == 0)
 				{
 					AudioManager.GetSharedInstance().StopBGM();
-					AudioManager.GetSharedInstance().PlayBGM(1);
+					AudioManager.GetSharedInstance().PlayBGM(1, 1f);
 					
-					this._gameMgr.SetStartTile();
+					this._gameMgr.SetStartTile(false);
 					
 					if(PlayerController._sharedInstance._isInfiniteTrail == true)
 					{
@@ -196,7 +196,7 @@ public class GameUIController : MonoBehaviour
 				else
 				{
 					this._menuUIPanel.gameObject.SetActive(false);
-					this._gameMgr.SetWaypointStart();
+					this._gameMgr.SetWaypointStart(false);
 				}
 
 				// 애널리틱스용 정보 송신 - 시작한 모드
@@ -620,7 +620,7 @@ public class GameUIController : MonoBehaviour
 		if(GameManager._sharedIntance._gameMode == GameManager.GameMode.TimeTrial)
 		{
 			this._menuUIPanel.gameObject.SetActive(false);
-			this._gameMgr.SetWaypointStart();
+			this._gameMgr.SetWaypointStart(false);
 		}
 		else if(GameManager._sharedIntance._gameMode == GameManager.GameMode.InstantDungeon)
 		{

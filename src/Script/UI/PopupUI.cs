@@ -42,7 +42,7 @@ public class PopupUIController : MonoBehaviour
         });
     }
 
-    public void SetOnOkPopupUI(string titleText, string scriptText, OkButtonEvent okCallback)
+    public void SetOnOkPopupUI(string titleText, string scriptText, OkButtonEvent okCallback = null)
     {
         gameObject.SetActive(true);
         _okButtonCallback = okCallback;

@@ -367,7 +367,7 @@ public class BlacksmithUIController : MonoBehaviour {
 			
 			_focusedObjAnchor.gameObject.SetActive(false);
 			
-			_braceletUICtrl.SetOnOffBraceletUI(true);
+			_braceletUICtrl.SetOnOffBraceletUI(true, true);
 		}
 		else
 		{
@@ -381,7 +381,7 @@ public class BlacksmithUIController : MonoBehaviour {
 				_sortingTypeText[i].gameObject.SetActive(true);
 			}
 			
-			_braceletUICtrl.SetOnOffBraceletUI(false);
+			_braceletUICtrl.SetOnOffBraceletUI(false, true);
 			
 			switch(_equipmentType)
 			{

@@ -29,9 +29,9 @@ public class BackgroundManager : MonoBehaviour {
 	{
 		if (_backgroundTile.Count > 0) {
 			for (int i = _backgroundTile.Count - 1; i >= 0; i--) {
-				Transform t = _backgroundTile [i];
-				_backgroundTile.Remove (t);
-				Destroy (t.gameObject);
+				Transform tile = _backgroundTile [i];
+				_backgroundTile.Remove (tile);
+				Destroy (tile.gameObject);
 			}
 		}
 

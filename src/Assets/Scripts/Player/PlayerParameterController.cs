@@ -17,7 +17,12 @@ public class PlayerParameterController : MonoBehaviour
 		AdditionalHealth,
 		AdditionalAttack,
 		GetChance,
-		Name
+		Name,
+		TotalStat = GetChance,
+		Hp = Health,
+		StandardAtk = Attack,
+		IncreaseAttack = Name + 1,
+		IncreaseDefense
 	}
 
 	public int _characterLevel;

@@ -12,6 +12,7 @@ public class EquipmentInfoManager : MonoBehaviour
         Magic,
         Unique,
         Legendary,
+        Common = Normal,
     }
 
     private static EquipmentInfoManager _sharedInstance;

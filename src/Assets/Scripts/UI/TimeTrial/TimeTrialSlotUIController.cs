@@ -37,7 +37,7 @@ public class TimeTrialSlotUIController : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        if (GameUIController._sharedInstance._timeTrialEvent == TimeTrialEvent.NORMAL)
+        if (GameUIController._sharedInstance._timeTrialEvent == GameUIController.TimeTrialEventState.Event_None)
         {
             _eventImage.enabled = false;
             _eventMultiply = 1;

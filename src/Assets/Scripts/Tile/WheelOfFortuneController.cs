@@ -1,0 +1,20 @@
+using UnityEngine;
+
+// 행운의 바퀴 타일: 착지한 칸을 표시하고 바퀴를 돌림
+public class WheelOfFortuneController : MonoBehaviour
+{
+    //0 : 중앙 육각형, 1~6 : 바깥 칸
+    public int _landingState = -1;
+
+    public void SetLandingState(int landingState)
+    {
+        _landingState = landingState;
+
+        Transform anchor = transform.Find("Anchor");
+        if (anchor != null)
+        {
+            iTween.RotateTo(anchor.gameObject, new Vector3(0, 360 + landingState * 60, 0), 1f);
+        }
+        AudioManager.GetSharedInstance().PlayAudioSource("SpinStop");
+    }
+}
