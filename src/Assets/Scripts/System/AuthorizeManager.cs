@@ -46,7 +46,10 @@ public class AuthorizeManager : MonoBehaviour
 
     private void Send(Request request, WebProtocolManager.ResponseDelegate responseDelegate)
     {
-        WebProtocolManager.Instance().SendRequest(GetServerAddress(), request, responseDelegate);
+        //씬이 바뀌어도 응답을 받도록 관리자 아래에 둠
+        WebProtocolManager webManager = WebProtocolManager.Instance();
+        webManager.transform.SetParent(transform);
+        webManager.SendRequest(GetServerAddress(), request, responseDelegate);
     }
 
     // 인증 후 저장까지 마치면 saveEndCallback 호출

@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace JumpWarriorHost
+{
+    /// <summary>The console start: builds the first scene, then reads commands, one a line, and prints what the game shows.</summary>
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+            Scenes.Register();
+            Engine.LoadScene(args.Length > 0 ? args[0] : "CIScene");
+            Engine.Frame();
+
+            string line;
+            while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
+            {
+                line = line.Trim();
+                if (line.Length == 0 || line.StartsWith("#")) continue;
+                Console.WriteLine("> " + line);
+                try
+                {
+                    if (!Run(line, Console.Out)) break;
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine("error: " + e.Message);
+                }
+            }
+            return 0;
+        }
+
+        /// <summary>Runs one command; false on quit.</summary>
+        public static bool Run(string line, TextWriter output)
+        {
+            string[] parts = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            string arg = parts.Length > 1 ? line.Substring(line.IndexOf(' ') + 1).Trim() : "";
+            switch (parts[0])
+            {
+                case "wait":
+                    Engine.RunSeconds(float.Parse(arg, CultureInfo.InvariantCulture));
+                    break;
+                case "screen":
+                    output.Write(Screen());
+                    break;
+                case "click":
+                    Click(arg, output);
+                    Engine.Frame();
+                    break;
+                case "call":
+                    Call(parts[1], parts.Skip(2).ToArray(), output);
+                    Engine.Frame();
+                    break;
+                case "press":
+                    Input.Press(KeyCode.Mouse0);
+                    GameUIController._sharedInstance?.ProcessTouchBegin();
+                    Engine.Frame();
+                    break;
+                case "release":
+                    Input.Release(KeyCode.Mouse0);
+                    GameUIController._sharedInstance?.ProcessTouchEnd();
+                    Engine.Frame();
+                    break;
+                case "back":
+                    Input.Press(KeyCode.Escape);
+                    Engine.Frame();
+                    Input.Release(KeyCode.Escape);
+                    break;
+                case "gui":
+                    GUI.Press(arg);
+                    Engine.Frame();
+                    break;
+                case "quit":
+                    return false;
+                default:
+                    output.WriteLine("unknown command: " + parts[0]);
+                    break;
+            }
+            return !Engine.QuitRequested;
+        }
+
+        /// <summary>The visible UI: each active, enabled Text with its text, and each active Button.</summary>
+        public static string Screen()
+        {
+            var sb = new System.Text.StringBuilder();
+            foreach (var text in Engine.FindAll<Text>().Where(t => t.isActiveAndEnabled && !string.IsNullOrEmpty(t.text)))
+                sb.AppendLine("text   " + Engine.PathOf(text.transform) + ": " + text.text.Replace("\n", " | "));
+            foreach (var button in Engine.FindAll<Button>().Where(b => b.gameObject.activeInHierarchy))
+                sb.AppendLine("button " + Engine.PathOf(button.transform) + (button.interactable ? "" : " (disabled)"));
+            foreach (var title in GUI.LastButtons)
+                sb.AppendLine("gui    " + title);
+            return sb.ToString();
+        }
+
+        public static Button FindButton(string name) =>
+            Engine.FindAll<Button>().Where(b => b.gameObject.activeInHierarchy)
+                .FirstOrDefault(b => b.name == name || Engine.PathOf(b.transform).EndsWith("/" + name));
+
+        static void Click(string name, TextWriter output)
+        {
+            Button button = FindButton(name);
+            if (button == null) { output.WriteLine("no active button " + name); return; }
+            if (!button.interactable) { output.WriteLine("button " + name + " is disabled"); return; }
+            button.onClick.Invoke();
+        }
+
+        static void Call(string target, string[] args, TextWriter output)
+        {
+            int dot = target.LastIndexOf('.');
+            string typeName = target.Substring(0, dot), methodName = target.Substring(dot + 1);
+            var component = Engine.FindAll<MonoBehaviour>().Where(m => m.GetType().Name == typeName)
+                .OrderByDescending(m => m.gameObject.activeInHierarchy).FirstOrDefault();
+            if (component == null) { output.WriteLine("no component " + typeName); return; }
+            var method = component.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+                .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == args.Length);
+            if (method == null) { output.WriteLine("no method " + target + " with " + args.Length + " arguments"); return; }
+            var values = method.GetParameters().Select((p, i) => p.ParameterType.IsEnum
+                ? Enum.Parse(p.ParameterType, args[i])
+                : Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
+            method.Invoke(component, values);
+        }
+    }
+}

@@ -1,0 +1,141 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace JumpWarriorHost
+{
+    /// <summary>The game's scenes: the root objects and the components each scene holds; the engine stand-in fills the rest.</summary>
+    public static class Scenes
+    {
+        public static void Register()
+        {
+            Engine.RegisterScene("CIScene", BuildCIScene);
+            Engine.RegisterScene("GameScene", BuildGameScene);
+            Engine.RegisterScene("TestWeb", BuildTestWeb);
+        }
+
+        static GameObject Root(string name, params Type[] components)
+        {
+            var go = new GameObject(name);
+            foreach (var t in components) go.AddComponent(t);
+            return go;
+        }
+
+        static GameObject Child(GameObject parent, string name, bool active, params Type[] components)
+        {
+            var go = Root(name, components);
+            go.transform.SetParent(parent.transform, false);
+            go.SetActive(active);
+            return go;
+        }
+
+        // A serialized array the scene sets to its own length.
+        static T[] Children<T>(GameObject parent, string name, int count) where T : class
+        {
+            var result = new T[count];
+            for (int i = 0; i < count; i++)
+            {
+                var child = Child(parent, name + i, true);
+                result[i] = typeof(T) == typeof(GameObject) ? child as T : child.AddComponent(typeof(T)) as T;
+            }
+            return result;
+        }
+
+        // The market's chest anchors: 12, 6, 1 and 1 chests in a row in front of its chest camera, so that a tap
+        // at the screen's centre picks the nearest chest still shown.
+        static void BuildMarket(GameObject marketUI)
+        {
+            var market = marketUI.GetComponent<MarketUIController>();
+            market._chestSelectButton = Children<Button>(marketUI, "ChestSelectButton", 4);
+            market._chestAnchor = Children<GameObject>(marketUI, "ChestAnchor", 4);
+            int[] chestCount = { 12, 6, 1, 1 };
+            for (int a = 0; a < 4; a++)
+                for (int i = 0; i < chestCount[a]; i++)
+                {
+                    var chest = Child(market._chestAnchor[a], "Chest" + i, true, typeof(BoxCollider));
+                    chest.transform.localPosition = new Vector3(0, 0, 5 + i * 0.5f);
+                    chest.GetComponent<BoxCollider>().size = new Vector3(1, 1, 0.4f);
+                    Child(chest, "ChestModel", true, typeof(Animation));
+                }
+        }
+
+        static void BuildCIScene()
+        {
+            Root("CISceneUIController", typeof(CISceneUIController));
+            Root("PlugInManager", typeof(PlugInManager));
+        }
+
+        static void BuildTestWeb()
+        {
+            Root("TestWeb", typeof(test));
+        }
+
+        static void BuildGameScene()
+        {
+            Root("GameManager", typeof(GameManager));
+            Root("AndroidBackButtonManager", typeof(AndroidBackButtonManager));
+            Root("Background", typeof(BackgroundManager), typeof(EnvironmentManager));
+
+            var camera = Root("Main Camera", typeof(Camera), typeof(CameraController));
+            camera.tag = "MainCamera";
+
+            var player = Root("Player", typeof(Rigidbody), typeof(BoxCollider), typeof(Animation), typeof(PlayerParameterController),
+                typeof(PlayerCostumeController), typeof(PlayerController), typeof(PlayerCollisionController));
+            player.tag = "Player";
+            var body = player.GetComponent<BoxCollider>();
+            body.center = new Vector3(0, 1, 0);
+            body.size = new Vector3(1, 2, 1);
+
+            // The fall-death floor that follows the camera.
+            var floor = Root("Floor", typeof(Rigidbody), typeof(BoxCollider), typeof(FloorController));
+            floor.GetComponent<Rigidbody>().isKinematic = true;
+            var floorCollider = floor.GetComponent<BoxCollider>();
+            floorCollider.isTrigger = true;
+            floorCollider.center = new Vector3(0, -18, 0);
+            floorCollider.size = new Vector3(80, 2, 400);
+
+            Root("BossStage", typeof(BossStageController));
+            Root("Minotaur", typeof(BossController));
+
+            var canvas = Root("Canvas", typeof(Canvas), typeof(GraphicRaycaster), typeof(GameUIController));
+            canvas.GetComponent<RectTransform>().sizeDelta = new Vector2(720, 1280);
+            var gameUI = canvas.GetComponent<GameUIController>();
+            // The main menu: what the menu panel holds is hidden with it when play starts.
+            var menu = Child(canvas, "MenuUIPanel", true);
+            gameUI._menuUIPanel = menu;
+            gameUI._menuTabButton = Children<Button>(menu, "MenuTabButton", 3);
+            foreach (var field in new[] { "_adventureModeButton", "_timeTrialModeButton",
+                "_instantDungeonModeButton", "_timeTrialRankButton", "_timeTrialRewardButton", "_achievementButton", "_rankButton",
+                "_gameCenterButton", "_questButton", "_speechBubble", "_speechBubbleText" })
+            {
+                var info = typeof(GameUIController).GetField(field);
+                info.SetValue(gameUI, Child(menu, field, true, info.FieldType).GetComponent(info.FieldType));
+            }
+            Child(canvas, "SettingUI", true, typeof(Image), typeof(SettingUIController));
+            Child(canvas, "DailyFirstPurchaseUI", true, typeof(DailyFirstPurchaseUIController));
+            Child(canvas, "QuestProgressUI", true, typeof(QuestProgressUIController));
+            Child(canvas, "PlayUI", true, typeof(PlayUIController));
+            Child(canvas, "BlacksmithUI", false, typeof(BlacksmithUIController));
+            BuildMarket(Child(canvas, "MarketUI", false, typeof(MarketUIController)));
+            Child(canvas, "CharacterStatUI", false, typeof(CharacterStatUICtrl));
+            var quest = Child(canvas, "QuestUI", false, typeof(QuestUIController)).GetComponent<QuestUIController>();
+            quest._questSlotUIObj = Children<GameObject>(quest.gameObject, "QuestSlot", 4);
+            quest._questSkipButton = Children<Button>(quest.gameObject, "QuestSkipButton", 3);
+            Child(canvas, "LevelUpUI", false, typeof(LevelUpUIController));
+            Child(canvas, "OpenChestUI", false, typeof(OpenChestUIController));
+            Child(canvas, "ReviveUI", false, typeof(ReviveUIController));
+            Child(canvas, "TimeTrialRankUI", false, typeof(TimeTrialRankUIController));
+            Child(canvas, "TimeTrialRewardUI", false, typeof(TimeTrialRewardUIController));
+            Child(canvas, "MasterKeyInAppUI", false, typeof(MasterKeyInAppUIController));
+            Child(canvas, "GameOverUI", false, typeof(GameOverUIController));
+            var record = Child(canvas, "MyRecordUI", false, typeof(MyRecordUIController)).GetComponent<MyRecordUIController>();
+            record._timeTrialGemUI = Children<GameObject>(record.gameObject, "TimeTrialGemUI", 5);
+            var slot = Child(canvas, "TimeTrialSlotUI", false, typeof(TimeTrialSlotUIController)).GetComponent<TimeTrialSlotUIController>();
+            slot._slotUICtrl = Children<SlotUIController>(slot.gameObject, "SlotUI", 3);
+            Child(canvas, "SlotRewardInfoUI", false, typeof(SlotRewardInfoUIController));
+            Child(canvas, "InstantDungeonSelectUI", false, typeof(InstantDungeonSelectUIController));
+            Child(canvas, "PopupUI", false, typeof(PopupUIController));
+            Child(canvas, "LoadingUI", false, typeof(LoadingUIController));
+        }
+    }
+}
