@@ -1,0 +1,28 @@
+using System.Net.Http;
+using Xunit;
+
+namespace JumpWarrior.Tests
+{
+    public class TestWebPanelTests
+    {
+        [Fact]
+        public void EachPanelButtonReachesTheServerAndLogsItsAnswer()
+        {
+            using var game = new GameSession().Start("TestWeb");
+            game.Run("wait 0.1", "gui authorized v3", "wait 0.1", "gui save v3", "wait 0.1", "gui purchase", "wait 0.1",
+                "gui add rank v2", "wait 0.1", "gui get rank", "wait 0.1");
+            new HttpClient().GetStringAsync("http://127.0.0.1:" + game.Server.Port + "/admin/end-season").Wait();
+            game.Run("gui get mail", "wait 0.1", "gui accept mail", "wait 0.1");
+
+            string log = game.Log.ToString();
+            string shareKey = System.Text.RegularExpressions.Regex.Match(log, "\"share_key\":\"([A-Z0-9]+)\"").Groups[1].Value;
+            Assert.Contains("\n" + shareKey + "\n", log.Replace("\r", ""));
+            Assert.Contains("<Armor>", log);
+            Assert.Contains("protocol error message : invalid receipt", log);
+            Assert.Contains("1 " + shareKey.Substring(0, 4) + "-" + shareKey.Substring(4) + " 1", log);
+            Assert.Contains("1 1 1 1", log);
+            // The panel accepts post 10, which this server never sent.
+            Assert.Contains("protocol error message : no such mail", log);
+        }
+    }
+}
