@@ -46,6 +46,8 @@ namespace JumpWarriorHost
         static void BuildMarket(GameObject marketUI)
         {
             var market = marketUI.GetComponent<MarketUIController>();
+            // The chest room is away from the play area.
+            marketUI.transform.localPosition = new Vector3(0, 1000, 0);
             market._chestSelectButton = Children<Button>(marketUI, "ChestSelectButton", 4);
             market._chestAnchor = Children<GameObject>(marketUI, "ChestAnchor", 4);
             int[] chestCount = { 12, 6, 1, 1 };
@@ -117,7 +119,8 @@ namespace JumpWarriorHost
             Child(canvas, "PlayUI", true, typeof(PlayUIController));
             Child(canvas, "BlacksmithUI", false, typeof(BlacksmithUIController));
             BuildMarket(Child(canvas, "MarketUI", false, typeof(MarketUIController)));
-            Child(canvas, "CharacterStatUI", false, typeof(CharacterStatUICtrl));
+            var stat = Child(canvas, "CharacterStatUI", false, typeof(CharacterStatUICtrl)).GetComponent<CharacterStatUICtrl>();
+            stat._statText = Children<Text>(stat.gameObject, "StatText", 7);
             var quest = Child(canvas, "QuestUI", false, typeof(QuestUIController)).GetComponent<QuestUIController>();
             quest._questSlotUIObj = Children<GameObject>(quest.gameObject, "QuestSlot", 4);
             quest._questSkipButton = Children<Button>(quest.gameObject, "QuestSkipButton", 3);
