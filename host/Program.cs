@@ -50,23 +50,24 @@ namespace JumpWarriorHost
                 case "screen":
                     output.Write(Screen());
                     break;
+                // Input arrives in a frame: what was just shown has started by then.
                 case "click":
-                    Click(arg, output);
                     Engine.Frame();
+                    Click(arg, output);
                     break;
                 case "call":
-                    Call(parts[1], parts.Skip(2).ToArray(), output);
                     Engine.Frame();
+                    Call(parts[1], parts.Skip(2).ToArray(), output);
                     break;
                 case "press":
+                    Engine.Frame();
                     Input.Press(KeyCode.Mouse0);
                     GameUIController._sharedInstance?.ProcessTouchBegin();
-                    Engine.Frame();
                     break;
                 case "release":
+                    Engine.Frame();
                     Input.Release(KeyCode.Mouse0);
                     GameUIController._sharedInstance?.ProcessTouchEnd();
-                    Engine.Frame();
                     break;
                 case "back":
                     Input.Press(KeyCode.Escape);
@@ -90,14 +91,19 @@ namespace JumpWarriorHost
         public static string Screen()
         {
             var sb = new System.Text.StringBuilder();
-            foreach (var text in Engine.FindAll<Text>().Where(t => t.isActiveAndEnabled && !string.IsNullOrEmpty(t.text)))
+            var shown = Engine.Objects.Where(g => g.transform.parent == null).SelectMany(g => Hierarchy(g.transform)).Where(t => t.gameObject.activeInHierarchy).ToList();
+            foreach (var text in shown.Select(t => t.GetComponents<Text>().FirstOrDefault()).Where(t => t != null && t.enabled && !string.IsNullOrEmpty(t.text)))
                 sb.AppendLine("text   " + Engine.PathOf(text.transform) + ": " + text.text.Replace("\n", " | "));
-            foreach (var button in Engine.FindAll<Button>().Where(b => b.gameObject.activeInHierarchy))
+            foreach (var button in shown.Select(t => t.GetComponents<Button>().FirstOrDefault()).Where(b => b != null))
                 sb.AppendLine("button " + Engine.PathOf(button.transform) + (button.interactable ? "" : " (disabled)"));
             foreach (var title in GUI.LastButtons)
                 sb.AppendLine("gui    " + title);
             return sb.ToString();
         }
+
+        // In the order the UI lays them out: each object before its children, siblings in order.
+        static IEnumerable<Transform> Hierarchy(Transform t) =>
+            new[] { t }.Concat(Enumerable.Range(0, t.childCount).SelectMany(i => Hierarchy(t.GetChild(i))));
 
         public static Button FindButton(string name) =>
             Engine.FindAll<Button>().Where(b => b.gameObject.activeInHierarchy)

@@ -41,6 +41,29 @@ namespace JumpWarriorHost
             return result;
         }
 
+        // A button the scene wires to a method in the inspector.
+        static Button Wire(Component owner, string field, UnityEngine.Events.UnityAction action)
+        {
+            var button = Child(owner.gameObject, field, true, typeof(Button)).GetComponent<Button>();
+            button.onClick.AddListener(action);
+            owner.GetType().GetField(field)?.SetValue(owner, button);
+            return button;
+        }
+
+        // The blacksmith's equipment tabs, sorting and equip buttons.
+        static void BuildBlacksmith(GameObject blacksmithUI)
+        {
+            var blacksmith = blacksmithUI.GetComponent<BlacksmithUIController>();
+            blacksmith._equipmentUITab = new GameObject[5];
+            for (int i = 0; i < 5; i++)
+            {
+                int type = i;
+                blacksmith._equipmentUITab[i] = Wire(blacksmith, "EquipmentTab" + i, () => blacksmith.EquipmentButtonEvent(type)).gameObject;
+            }
+            Wire(blacksmith, "_sortingButton", blacksmith.SortingButtonEvent);
+            Wire(blacksmith, "_equipButton", blacksmith.EquipButtonEvent);
+        }
+
         // The market's chest anchors: 12, 6, 1 and 1 chests in a row in front of its chest camera, so that a tap
         // at the screen's centre picks the nearest chest still shown.
         static void BuildMarket(GameObject marketUI)
@@ -117,13 +140,14 @@ namespace JumpWarriorHost
             Child(canvas, "DailyFirstPurchaseUI", true, typeof(DailyFirstPurchaseUIController));
             Child(canvas, "QuestProgressUI", true, typeof(QuestProgressUIController));
             Child(canvas, "PlayUI", true, typeof(PlayUIController));
-            Child(canvas, "BlacksmithUI", false, typeof(BlacksmithUIController));
+            BuildBlacksmith(Child(canvas, "BlacksmithUI", false, typeof(BlacksmithUIController)));
             BuildMarket(Child(canvas, "MarketUI", false, typeof(MarketUIController)));
             var stat = Child(canvas, "CharacterStatUI", false, typeof(CharacterStatUICtrl)).GetComponent<CharacterStatUICtrl>();
             stat._statText = Children<Text>(stat.gameObject, "StatText", 7);
             var quest = Child(canvas, "QuestUI", false, typeof(QuestUIController)).GetComponent<QuestUIController>();
             quest._questSlotUIObj = Children<GameObject>(quest.gameObject, "QuestSlot", 4);
             quest._questSkipButton = Children<Button>(quest.gameObject, "QuestSkipButton", 3);
+            foreach (var skip in quest._questSkipButton) skip.gameObject.SetActive(false);
             Child(canvas, "LevelUpUI", false, typeof(LevelUpUIController));
             Child(canvas, "OpenChestUI", false, typeof(OpenChestUIController));
             Child(canvas, "ReviveUI", false, typeof(ReviveUIController));

@@ -23,7 +23,6 @@ namespace JumpWarrior.Tests
         public GameSession(bool withServer = true)
         {
             Engine.Reset();
-            typeof(UnityInAppPurchaseManager).GetField("_sharedInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             PlayerPrefs.FilePath = PrefsPath;
             Debug.Output = line => Log.WriteLine(line);
             if (withServer)
@@ -48,9 +47,11 @@ namespace JumpWarrior.Tests
             return port;
         }
 
-        /// <summary>Starts the game from its first scene, as the host does.</summary>
+        /// <summary>Starts the game from its first scene, as the host does; a second start is a restart of the app.</summary>
         public GameSession Start(string scene = "CIScene")
         {
+            Engine.Reset();
+            typeof(UnityInAppPurchaseManager).GetField("_sharedInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             Engine.LoadScene(scene);
             Engine.Frame();
             return this;
@@ -65,6 +66,18 @@ namespace JumpWarrior.Tests
         }
 
         public string Screen() => Program.Screen();
+
+        /// <summary>Starts with the tutorial cleared and the daily offer already seen today, at the main menu.</summary>
+        public GameSession StartAtMenu(long exp = 0, int gold = 0)
+        {
+            GameDataManager.SetIsTutorialClear(true);
+            GameDataManager.SetGameData(GameDataManager.GameDataID.PlayerExp, exp);
+            GameDataManager.SetGameData(GameDataManager.GameDataID.Gold, gold);
+            PlayerPrefs.SetString("FirstPurchasePopupDate", DateTime.Today.ToString("yyyy-MM-dd HH:mm:ss"));
+            Start();
+            Run("wait 2");
+            return this;
+        }
 
         public void Dispose()
         {
