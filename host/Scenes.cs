@@ -120,7 +120,7 @@ namespace JumpWarriorHost
             floorCollider.size = new Vector3(80, 2, 400);
 
             Root("BossStage", typeof(BossStageController));
-            Root("Minotaur", typeof(BossController));
+            Root("Minotaur", typeof(BossController)).SetActive(false);
 
             var canvas = Root("Canvas", typeof(Canvas), typeof(GraphicRaycaster), typeof(GameUIController));
             canvas.GetComponent<RectTransform>().sizeDelta = new Vector2(720, 1280);
@@ -139,7 +139,11 @@ namespace JumpWarriorHost
             Child(canvas, "SettingUI", true, typeof(Image), typeof(SettingUIController));
             Child(canvas, "DailyFirstPurchaseUI", true, typeof(DailyFirstPurchaseUIController));
             Child(canvas, "QuestProgressUI", true, typeof(QuestProgressUIController));
-            Child(canvas, "PlayUI", true, typeof(PlayUIController));
+            var play = Child(canvas, "PlayUI", true, typeof(PlayUIController)).GetComponent<PlayUIController>();
+            play._normalUpperUIImage = Child(play.gameObject, "NormalUpperUI", true);
+            play._timeTrialUpperUIImage = Child(play.gameObject, "TimeTrialUpperUI", true);
+            play._pauseButton = Child(play._normalUpperUIImage, "_pauseButton", true, typeof(Button)).GetComponent<Button>();
+            play._timeTrialPauseButton = Child(play._timeTrialUpperUIImage, "_timeTrialPauseButton", true, typeof(Button)).GetComponent<Button>();
             BuildBlacksmith(Child(canvas, "BlacksmithUI", false, typeof(BlacksmithUIController)));
             BuildMarket(Child(canvas, "MarketUI", false, typeof(MarketUIController)));
             var stat = Child(canvas, "CharacterStatUI", false, typeof(CharacterStatUICtrl)).GetComponent<CharacterStatUICtrl>();

@@ -61,8 +61,25 @@ namespace JumpWarrior.Tests
         public string Run(params string[] commands)
         {
             var output = new StringWriter();
-            foreach (string command in commands) Program.Run(command, output);
+            foreach (string command in commands) { Commands.Add(command); Program.Run(command, output); }
             return output.ToString();
+        }
+
+        /// <summary>Every command run so far, as a host input.</summary>
+        public readonly System.Collections.Generic.List<string> Commands = new System.Collections.Generic.List<string>();
+
+        /// <summary>Plays one jump as a player would: waits for the aim to point at the spot, holds for its distance, releases.</summary>
+        public void JumpTo(Vector3 spot)
+        {
+            var player = PlayerController._sharedInstance;
+            for (int i = 0; i < 600 && player._playerState != PlayerController.PlayerState.WaitInput; i++) Run("wait 0.05");
+            Run("wait 1.05");
+            Vector3 to = spot - player.transform.position;
+            to.y = 0;
+            for (int i = 0; i < 600 && Vector3.Angle(player.transform.forward, to) > 0.6f; i++) Run("wait 0.0167");
+            float hold = (to.magnitude - player._minJumpDistance) / player._chargeSpeed;
+            Run("press", "wait " + (hold - Time.FixedFrame).ToString("0.000", System.Globalization.CultureInfo.InvariantCulture), "release");
+            for (int i = 0; i < 100 && player._playerState == PlayerController.PlayerState.Jumping; i++) Run("wait 0.05");
         }
 
         public string Screen() => Program.Screen();

@@ -40,6 +40,7 @@ namespace UnityEngine
             _pendingScene = null;
             Time.Reset();
             Input.Reset();
+            Random.InitState(1);
             QuitRequested = false;
             FrameCount = 0;
         }

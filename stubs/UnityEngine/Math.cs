@@ -208,7 +208,8 @@ namespace UnityEngine
 
     public static class Random
     {
-        static System.Random _random = new System.Random();
+        // A fixed seed: a run of the stand-in plays the same way again for the same input.
+        static System.Random _random = new System.Random(1);
         public static void InitState(int seed) { _random = new System.Random(seed); }
         public static float value => (float)_random.NextDouble();
         // Unity: the int version excludes max; when max <= min it returns min.

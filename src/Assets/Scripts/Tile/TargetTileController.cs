@@ -69,7 +69,7 @@ public class TargetTileController : MonoBehaviour
         tileCtrl._index = targetIndex;
         tileCtrl._player = player;
 
-        float stoneSize = type == TileType.WheelOfFortune ? 3.5f : 3f;
+        float stoneSize = type == TileType.WheelOfFortune ? 5.5f : 5f;
         GameObject stone = AddChild(tile, type == TileType.Waypoint ? "Waypoint" : "Stone", Vector3.zero);
         stone.tag = "StepstoneTag";
         BoxCollider stoneCollider = stone.AddComponent<BoxCollider>();
