@@ -65,6 +65,44 @@ namespace JumpWarrior.Tests
             return output.ToString();
         }
 
+        /// <summary>Starts an adventure run from the main menu.</summary>
+        public GameSession StartAdventure(long exp = 0, int gold = 0)
+        {
+            StartAtMenu(exp, gold);
+            Run("click _adventureModeButton");
+            WaitForInput();
+            return this;
+        }
+
+        public void WaitForInput()
+        {
+            var player = PlayerController._sharedInstance;
+            for (int i = 0; i < 600 && player._playerState != PlayerController.PlayerState.WaitInput; i++) Run("wait 0.05");
+        }
+
+        /// <summary>The nearest tile ahead of the one the player stands on.</summary>
+        public TargetTileController NextTile() =>
+            System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.OrderBy(System.Linq.Enumerable.Where(
+                System.Linq.Enumerable.Select(GameManager._sharedIntance.GetTileTransform(), t => t.GetComponent<TargetTileController>()),
+                t => t._index > PlayerController._sharedInstance._currTileIndex && t.gameObject.activeSelf), t => t.transform.position.z));
+
+        /// <summary>Puts a tile of this type on the player's way, as the next one.</summary>
+        public TargetTileController PlaceTile(TargetTileController.TileType type, float x = 0f, float distance = 13f)
+        {
+            var player = PlayerController._sharedInstance;
+            foreach (var ahead in GameManager._sharedIntance.GetTileTransform().ToArray())
+                if (ahead.position.z > player.transform.position.z + 1f)
+                {
+                    GameManager._sharedIntance.GetTileTransform().Remove(ahead);
+                    UnityEngine.Object.Destroy(ahead.gameObject);
+                }
+            var position = new Vector3(x, -12f, player.transform.position.z + distance);
+            var tile = TargetTileController.CreateTile(player.transform, BackgroundManager._sharedInstance._backgroundTheme, type, position, 1, player._currTileIndex + 1)
+                .GetComponent<TargetTileController>();
+            GameManager._sharedIntance.GetTileTransform().Insert(0, tile.transform);
+            return tile;
+        }
+
         /// <summary>Every command run so far, as a host input.</summary>
         public readonly System.Collections.Generic.List<string> Commands = new System.Collections.Generic.List<string>();
 
@@ -72,7 +110,7 @@ namespace JumpWarrior.Tests
         public void JumpTo(Vector3 spot)
         {
             var player = PlayerController._sharedInstance;
-            for (int i = 0; i < 600 && player._playerState != PlayerController.PlayerState.WaitInput; i++) Run("wait 0.05");
+            WaitForInput();
             Run("wait 1.05");
             Vector3 to = spot - player.transform.position;
             to.y = 0;

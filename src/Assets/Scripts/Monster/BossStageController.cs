@@ -46,8 +46,8 @@ public class BossStageController : MonoBehaviour
                 floor.tag = "BossStageFloor";
                 floor.transform.position = _stagePosition + new Vector3(column * _floorSpacing, 0f, row * _floorSpacing);
                 BoxCollider floorCollider = floor.AddComponent<BoxCollider>();
-                floorCollider.center = new Vector3(0, TargetTileController._stoneHeight * 0.5f, 0);
-                floorCollider.size = new Vector3(4f, TargetTileController._stoneHeight, 4f);
+                floorCollider.center = new Vector3(0, TargetTileController._stoneHeight - 0.5f, 0);
+                floorCollider.size = new Vector3(4f, 1f, 4f);
                 _floorList.Add(floor);
             }
         }

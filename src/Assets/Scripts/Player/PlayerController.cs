@@ -61,7 +61,7 @@ public class PlayerController : MonoBehaviour
     public GameObject _fatalityBoundsObj;
 
     //점프: 누르고 있는 시간만큼 거리가 늘어남
-    public float _minJumpDistance = 3f;
+    public float _minJumpDistance = 6f;
     public float _maxJumpDistance = 25f;
     public float _chargeSpeed = 15f;
     public float _jumpTime = 0.8f;

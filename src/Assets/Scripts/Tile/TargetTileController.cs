@@ -73,8 +73,9 @@ public class TargetTileController : MonoBehaviour
         GameObject stone = AddChild(tile, type == TileType.Waypoint ? "Waypoint" : "Stone", Vector3.zero);
         stone.tag = "StepstoneTag";
         BoxCollider stoneCollider = stone.AddComponent<BoxCollider>();
-        stoneCollider.center = new Vector3(0, _stoneHeight * 0.5f, 0);
-        stoneCollider.size = new Vector3(stoneSize, _stoneHeight, stoneSize);
+        //발판 윗면만 밟을 수 있음 (옆면에 부딪혀 착지하지 않음)
+        stoneCollider.center = new Vector3(0, _stoneHeight - 0.5f, 0);
+        stoneCollider.size = new Vector3(stoneSize, 1f, stoneSize);
         stone.AddComponent<MeshRenderer>();
 
         Vector3 top = new Vector3(0, _stoneHeight, 0);
