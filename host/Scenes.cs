@@ -41,6 +41,17 @@ namespace JumpWarriorHost
             return result;
         }
 
+        // Serialized fields of the owner that the scene holds under the given parent.
+        static void Field(Component owner, GameObject parent, params string[] fields)
+        {
+            foreach (var name in fields)
+            {
+                var info = owner.GetType().GetField(name);
+                var child = Child(parent, name, true, info.FieldType == typeof(GameObject) ? new Type[0] : new[] { info.FieldType });
+                info.SetValue(owner, info.FieldType == typeof(GameObject) ? child : child.GetComponent(info.FieldType));
+            }
+        }
+
         // A button the scene wires to a method in the inspector.
         static Button Wire(Component owner, string field, UnityEngine.Events.UnityAction action)
         {
@@ -142,6 +153,9 @@ namespace JumpWarriorHost
             var play = Child(canvas, "PlayUI", true, typeof(PlayUIController)).GetComponent<PlayUIController>();
             play._normalUpperUIImage = Child(play.gameObject, "NormalUpperUI", true);
             play._timeTrialUpperUIImage = Child(play.gameObject, "TimeTrialUpperUI", true);
+            Field(play, play.gameObject, "_attackTutorialUI", "_adBuffButton");
+            play._attackTutorialUI.gameObject.SetActive(false);
+            play._adBuffButton.SetActive(false);
             play._pauseButton = Child(play._normalUpperUIImage, "_pauseButton", true, typeof(Button)).GetComponent<Button>();
             play._timeTrialPauseButton = Child(play._timeTrialUpperUIImage, "_timeTrialPauseButton", true, typeof(Button)).GetComponent<Button>();
             BuildBlacksmith(Child(canvas, "BlacksmithUI", false, typeof(BlacksmithUIController)));
@@ -163,8 +177,16 @@ namespace JumpWarriorHost
             record._timeTrialGemUI = Children<GameObject>(record.gameObject, "TimeTrialGemUI", 5);
             var slot = Child(canvas, "TimeTrialSlotUI", false, typeof(TimeTrialSlotUIController)).GetComponent<TimeTrialSlotUIController>();
             slot._slotUICtrl = Children<SlotUIController>(slot.gameObject, "SlotUI", 3);
+            // The windows that follow a spin start hidden.
+            slot._moreSpinUI = Child(slot.gameObject, "_moreSpinUI", false);
+            Field(slot, slot._moreSpinUI, "_ignoreButton", "_adButton");
+            slot._rewardBackButton = Child(slot.gameObject, "_rewardBackButton", false, typeof(Button)).GetComponent<Button>();
+            Field(slot, slot._rewardBackButton.gameObject, "_rewardImage", "_rewardText");
+            slot._braceletRewardUI = Child(slot.gameObject, "_braceletRewardUI", false);
+            Field(slot, slot._braceletRewardUI, "_ticketText", "_mainButton", "_restartButton");
             Child(canvas, "SlotRewardInfoUI", false, typeof(SlotRewardInfoUIController));
-            Child(canvas, "InstantDungeonSelectUI", false, typeof(InstantDungeonSelectUIController));
+            var dungeonSelect = Child(canvas, "InstantDungeonSelectUI", false, typeof(InstantDungeonSelectUIController)).GetComponent<InstantDungeonSelectUIController>();
+            dungeonSelect._tapToStartButton = Children<Button>(dungeonSelect.gameObject, "TapToStartButton", 2);
             Child(canvas, "PopupUI", false, typeof(PopupUIController));
             Child(canvas, "LoadingUI", false, typeof(LoadingUIController));
         }

@@ -77,14 +77,18 @@ namespace JumpWarrior.Tests
         public void WaitForInput()
         {
             var player = PlayerController._sharedInstance;
-            for (int i = 0; i < 600 && player._playerState != PlayerController.PlayerState.WaitInput; i++) Run("wait 0.05");
+            for (int i = 0; i < 600 && player._playerState != PlayerController.PlayerState.WaitInput; i++)
+            {
+                Run("wait 0.05");
+                if (PlayUIController._sharedInstance._levelUpUICtrl.gameObject.activeInHierarchy) Run("click _getRewardButton");
+            }
         }
 
         /// <summary>The nearest tile ahead of the one the player stands on.</summary>
         public TargetTileController NextTile() =>
             System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.OrderBy(System.Linq.Enumerable.Where(
                 System.Linq.Enumerable.Select(GameManager._sharedIntance.GetTileTransform(), t => t.GetComponent<TargetTileController>()),
-                t => t._index > PlayerController._sharedInstance._currTileIndex && t.gameObject.activeSelf), t => t.transform.position.z));
+                t => t.transform.position.z > PlayerController._sharedInstance.transform.position.z + 3f && t.gameObject.activeSelf), t => t.transform.position.z));
 
         /// <summary>Puts a tile of this type on the player's way, as the next one.</summary>
         public TargetTileController PlaceTile(TargetTileController.TileType type, float x = 0f, float distance = 13f)

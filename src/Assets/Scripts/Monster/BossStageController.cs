@@ -72,10 +72,13 @@ public class BossStageController : MonoBehaviour
         _bossCtrl.transform.position = _floorList[7].transform.position + new Vector3(0, TargetTileController._stoneHeight + 10f, 0);
         _bossCtrl._hp = 0;
         _bossCtrl._bossLevel = 0;
-        if (_bossCtrl.GetComponent<Rigidbody>() == null)
+        //보스는 연출로만 움직임 (공격 판정용 트리거를 위한 리지드바디)
+        Rigidbody bossBody = _bossCtrl.GetComponent<Rigidbody>();
+        if (bossBody == null)
         {
-            _bossCtrl.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+            bossBody = _bossCtrl.gameObject.AddComponent<Rigidbody>();
         }
+        bossBody.isKinematic = true;
         _bossCtrl._attackCollider.isTrigger = true;
         BoxCollider attackCollider = _bossCtrl._attackCollider as BoxCollider;
         if (attackCollider != null)

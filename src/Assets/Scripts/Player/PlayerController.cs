@@ -225,7 +225,9 @@ public class PlayerController : MonoBehaviour
     {
         if (_playerState == PlayerState.WaitInput && _isAimSweep && !_isCharging)
         {
-            float yaw = _baseYaw + Mathf.Sin((Time.time - _sweepStartTime) * _aimSweepSpeed) * _aimSweepAngle;
+            //보스 스테이지에서는 발판을 모두 겨눌 수 있도록 더 넓게 흔들림
+            float sweepAngle = GameManager._sharedIntance._isBossStage ? _aimSweepAngle * 2f : _aimSweepAngle;
+            float yaw = _baseYaw + Mathf.Sin((Time.time - _sweepStartTime) * _aimSweepSpeed) * sweepAngle;
             transform.rotation = Quaternion.Euler(0, yaw, 0);
         }
 

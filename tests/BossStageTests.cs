@@ -1,0 +1,135 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace JumpWarrior.Tests
+{
+    public class BossStageTests
+    {
+        static PlayerController Player => PlayerController._sharedInstance;
+        static BossStageController Stage => BossStageController._sharedInstance;
+
+        static void EnterThroughAPortal(GameSession game, int attackPoints)
+        {
+            GameDataManager.SetGameData(GameDataManager.GameDataID.AttackPoint, attackPoints);
+            game.StartAdventure(exp: 3200);
+            var portal = game.PlaceTile(TargetTileController.TileType.Portal);
+            game.JumpTo(portal._monsterObj.transform.position);
+            game.Run("wait 5");
+            game.WaitForInput();
+        }
+
+        // Jumps to the nearest floor to the boss (a safe landing), or the farthest (an unsafe one).
+        static void JumpToFloor(GameSession game, bool safe)
+        {
+            game.WaitForInput();
+            Vector3 boss = Stage._bossCtrl.transform.position, here = Player.transform.position;
+            var floors = Stage._floorList.Where(f => Flat(f.transform.position, boss) > 3f && Flat(f.transform.position, here) > 3f && Flat(f.transform.position, here) < 14f);
+            var floor = safe ? floors.OrderBy(f => Flat(f.transform.position, boss)).First() : floors.OrderByDescending(f => Flat(f.transform.position, boss)).First();
+            game.JumpTo(floor.transform.position + new Vector3(0, TargetTileController._stoneHeight, 0));
+        }
+
+        static float Flat(Vector3 a, Vector3 b) => Vector2.Distance(new Vector2(a.x, a.z), new Vector2(b.x, b.z));
+
+        [Fact]
+        public void NormalPortalLeadsToTheBossWhoseDefeatClearsTheStageAndTheRunGoesOn()
+        {
+            using var game = new GameSession();
+            GameDataManager.SetQuestReceiveCount(4);
+            GameDataManager.SetQuestType(0, GameManager.QuestType.KillMino);
+            GameDataManager.SetQuestRequiredCount(0, 1);
+            EnterThroughAPortal(game, 27);
+            Assert.True(GameManager._sharedIntance._isBossStage);
+            Assert.Contains("_bossStageLeftTurnText: 6", game.Screen());
+            Assert.Contains("_monsterInfoUICtrl0/_nameText: Forest Minotaur", game.Screen());
+            int maxHp = Stage._bossCtrl._maxHp;
+
+            JumpToFloor(game, true);
+            Assert.Equal(PlayerController.PlayerState.WaitBossAttackState, Player._playerState);
+            Assert.True(Stage._isSafeLanding);
+            game.Run("wait 4");
+            Assert.Equal(1, Stage._bossStageTurn);
+            Assert.True(Stage._bossCtrl._hp < maxHp);
+            Assert.Contains("_bossStageLeftTurnText: 5", game.Screen());
+
+            for (int i = 0; i < 5 && !Stage._isStageEnd; i++)
+            {
+                JumpToFloor(game, true);
+                game.Run("wait 4");
+            }
+            Assert.Equal(0, Stage._bossCtrl._hp);
+            Assert.Equal(GameManager.QuestType.Clear, GameDataManager.GetQuestType(0));
+            Assert.Contains(TargetTileController.ChestType.Great, Player._earnedChestList);
+            Assert.Equal(1, GameDataManager.GetAchievementCount(GameDataManager.AchievementID.KillMinos));
+            game.Run("wait 4");
+            game.WaitForInput();
+            Assert.False(GameManager._sharedIntance._isBossStage);
+            Assert.True(Player.transform.position.z < Stage._stagePosition.z - 20f);
+        }
+
+        [Fact]
+        public void AnUnsafeLandingIsHitAndTheBossRunsAwayWhenTheTurnsRunOut()
+        {
+            using var game = new GameSession();
+            EnterThroughAPortal(game, 0);
+            int hp = Player._playerHp;
+            JumpToFloor(game, false);
+            Assert.False(Stage._isSafeLanding);
+            game.Run("wait 3");
+            Assert.Equal(hp - Stage._bossCtrl._attack, Player._playerHp);
+
+            game.Run("wait 4");
+            if (Player._playerState == PlayerController.PlayerState.Death)
+            {
+                Assert.Equal(1, GameDataManager.GetAchievementCount(GameDataManager.AchievementID.Death_By_MinosFall));
+                return;
+            }
+            for (int i = 0; i < 7 && !Stage._isStageEnd; i++)
+            {
+                JumpToFloor(game, true);
+                game.Run("wait 4");
+            }
+            Assert.True(Stage._isStageEnd);
+            Assert.True(Stage._bossCtrl._hp > 0);
+            Assert.Equal(6, Stage._bossStageTurn);
+            game.Run("wait 5");
+            Assert.False(GameManager._sharedIntance._isBossStage);
+        }
+
+        // The dungeon opens on weekends: its run is played through the host with the clock on a Saturday.
+        [Fact]
+        public void WeekendDungeonRunsToTheBossAndDeathOffersTheRevive()
+        {
+            string hostDir = AppContext.BaseDirectory;
+            string repo = hostDir;
+            while (!File.Exists(Path.Combine(repo, "JumpWarrior.slnx"))) repo = Path.GetDirectoryName(repo);
+            string prefs = Path.Combine(hostDir, "playerprefs.json");
+            File.WriteAllText(prefs, "{\"IsTutorialClear\":1,\"PlayerExp\":\"3200\",\"AttackPoint\":27,\"FirstPurchasePopupDate\":\"2099-01-01 00:00:00\"}");
+            try
+            {
+                var start = new ProcessStartInfo("faketime", "-f \"@2026-12-12 10:00:00\" dotnet JumpWarriorHost.dll")
+                { WorkingDirectory = hostDir, RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+                using var host = Process.Start(start);
+                host.StandardInput.Write(File.ReadAllText(Path.Combine(repo, "host", "examples", "dungeon.txt")));
+                host.StandardInput.Close();
+                string output = host.StandardOutput.ReadToEnd();
+                host.WaitForExit();
+
+                Assert.Contains("_nameText: Lava Minotaur", output);
+                Assert.Contains("EarnedChestUI(Clone)/_earnedChestText: Epic Chest", output);
+                Assert.Contains("_tapToStartButtonText: TAP TO ENTER", output);
+                Assert.Contains("button Canvas/ReviveUI/_adButton", output);
+                Assert.Contains("PopupUI/_scriptText: No video is available", output);
+                Assert.Contains("button Canvas/MenuUIPanel/_adventureModeButton", output.Split("> screen").Last());
+                string saved = File.ReadAllText(prefs);
+                Assert.Contains("\"RiverOfFlame_Clear\":1", saved);
+                Assert.Contains("\"RiverOfFlame_Death_Fall\":1", saved);
+                Assert.Contains("\"SelectedMode\":1", saved);
+            }
+            finally { File.Delete(prefs); }
+        }
+    }
+}
