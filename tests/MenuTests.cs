@@ -73,6 +73,14 @@ namespace JumpWarrior.Tests
             Assert.Contains("PopupUI/_titleText: PURCHASE FAILED", game.Screen());
             Assert.DoesNotContain("LoadingUI", game.Screen());
 
+            // A purchase the store lets through still has its receipt refused: no chests.
+            game.Run("click _okButton");
+            UnityEngine.Purchasing.FakeStore.ApproveNextPurchase();
+            game.Run("click _buyButton");
+            Assert.Contains("Invalid receipt, not unlocking content", game.Log.ToString());
+            Assert.False(GameUIController._sharedInstance._loadingUICtrl.gameObject.activeSelf);
+            Assert.DoesNotContain("PopupUI/", game.Screen());
+
             game.Run("click _okButton");
             Application.internetReachability = NetworkReachability.NotReachable;
             try
@@ -131,6 +139,12 @@ namespace JumpWarrior.Tests
             game.Run("click _resetStatPointButton");
             Assert.Contains("PopupUI/_scriptText: No video is available right now.", game.Screen());
             Assert.Equal(1, (int)GameDataManager.GetGameData(GameDataManager.GameDataID.HealthPoint));
+
+            // Once an ad is there and watched to its end, the points come back.
+            UnityEngine.Advertisements.Advertisement.MakeReadyForTest();
+            game.Run("click _okButton", "click _resetStatPointButton");
+            Assert.Equal(0, (int)GameDataManager.GetGameData(GameDataManager.GameDataID.HealthPoint));
+            Assert.Contains("_remainStatPointText: 6", game.Screen());
         }
 
         [Fact]

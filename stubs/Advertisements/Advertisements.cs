@@ -4,16 +4,13 @@ using System;
 
 namespace UnityEngine.Advertisements
 {
-    public enum ShowResult { Failed, Skipped, Finished }
+    public enum ShowResult { Failed, Finished }
     public class ShowOptions { public Action<ShowResult> resultCallback; }
     public static class Advertisement
     {
         static bool _ready;
         /// <summary>For tests only: makes one rewarded ad ready.</summary>
         public static void MakeReadyForTest() { _ready = true; }
-        public static bool isInitialized => true;
-        public static void Initialize(string gameId) { }
-        public static bool IsReady() => _ready;
         public static bool IsReady(string placementId) => _ready;
         public static void Show(string placementId, ShowOptions options)
         {

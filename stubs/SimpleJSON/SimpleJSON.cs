@@ -23,7 +23,6 @@ namespace SimpleJSON
                 else if (_node is JsonObject o) foreach (var p in o) yield return Wrap(p.Value);
             }
         }
-        public IEnumerable<string> Keys { get { if (_node is JsonObject o) foreach (var p in o) yield return p.Key; } }
 
         public string Value => _node is JsonValue v && v.TryGetValue(out string s) ? s : _node.ToJsonString();
         public string AsString => Value;
@@ -31,8 +30,6 @@ namespace SimpleJSON
         public long AsLong => _node is JsonValue v && v.TryGetValue(out long l) ? l : (long)AsDouble;
         public float AsFloat => (float)AsDouble;
         public double AsDouble => _node is JsonValue v && v.TryGetValue(out double d) ? d : double.TryParse(Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out d) ? d : 0;
-        public bool AsBool => _node is JsonValue v && v.TryGetValue(out bool b) ? b : Value == "true";
-        public bool IsNull => _node == null;
 
         public override string ToString() => _node.ToJsonString();
     }

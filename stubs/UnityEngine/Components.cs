@@ -10,11 +10,7 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float fieldOfView = 60f;
-        public float nearClipPlane = 0.3f, farClipPlane = 1000f;
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-        public Color backgroundColor;
-        public float depth;
-        public bool orthographic;
         public float aspect => Screen.width / (float)Screen.height;
         public static Camera main =>
             Engine.Objects.Where(g => g.activeInHierarchy && g.tag == "MainCamera").SelectMany(g => g._components.OfType<Camera>()).FirstOrDefault(c => c.enabled);
@@ -27,11 +23,6 @@ namespace UnityEngine
             float x = local.x * f / aspect / local.z, y = local.y * f / local.z;
             return new Vector3(x * 0.5f + 0.5f, y * 0.5f + 0.5f, local.z);
         }
-        public Vector3 WorldToScreenPoint(Vector3 world)
-        {
-            Vector3 v = WorldToViewportPoint(world);
-            return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
-        }
         public Ray ScreenPointToRay(Vector3 screen)
         {
             float t = (float)System.Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
@@ -40,12 +31,10 @@ namespace UnityEngine
         }
     }
 
-    public enum LightType { Spot, Directional, Point }
     public class Light : Behaviour
     {
         public float intensity = 1f;
         public Color color = Color.white;
-        public LightType type = LightType.Directional;
     }
 
     public class Texture : Object { public int width, height; }
@@ -70,7 +59,6 @@ namespace UnityEngine
         public bool enabled { get => _enabled; set => _enabled = value; }
         Material _material;
         public Material sharedMaterial { get => _material ??= new Material(); set => _material = value; }
-        public Material material { get => sharedMaterial; set => _material = value; }
     }
     public class MeshRenderer : Renderer { }
     public class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh; }
@@ -79,8 +67,7 @@ namespace UnityEngine
         public Sprite sprite;
         public Color color = Color.white;
     }
-    public class TrailRenderer : Renderer { public float time = 1f; }
-    public class LineRenderer : Renderer { }
+    public class TrailRenderer : Renderer { }
     public class MeshFilter : Component
     {
         public Mesh sharedMesh;
@@ -101,11 +88,11 @@ namespace UnityEngine
     public class ParticleSystemRenderer : Renderer { public float lengthScale = 2f; }
 
     public class AudioClip : Object { public float length; }
-    public enum AudioRolloffMode { Logarithmic, Linear, Custom }
+    public enum AudioRolloffMode { Logarithmic, Linear }
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public bool loop, mute, ignoreListenerPause, ignoreListenerVolume, playOnAwake;
+        public bool loop, mute, ignoreListenerPause, ignoreListenerVolume;
         public float volume = 1f, pitch = 1f, spatialBlend = 1f, dopplerLevel = 1f, minDistance = 1f, maxDistance = 500f;
         public AudioRolloffMode rolloffMode;
         public bool isPlaying { get; private set; }
@@ -121,33 +108,19 @@ namespace UnityEngine
         public static bool pause;
     }
 
-    public enum WrapMode { Default, Once, Loop, PingPong, ClampForever }
     public class AnimationState
     {
         public string name;
-        public float time, speed = 1f, normalizedTime, length = 1f;
-        public WrapMode wrapMode;
+        public float time, speed = 1f, normalizedTime;
     }
     public class Animation : Behaviour
     {
         readonly Dictionary<string, AnimationState> _states = new Dictionary<string, AnimationState>();
         public string playing { get; private set; }
-        public AnimationClip clip;
         public AnimationState this[string name] => _states.TryGetValue(name, out var s) ? s : _states[name] = new AnimationState { name = name };
-        public bool isPlaying => playing != null;
-        public bool Play() { return true; }
         public bool Play(string name) { playing = name; _ = this[name]; return true; }
         public void CrossFade(string name) { Play(name); }
         public void CrossFade(string name, float fade) { Play(name); }
-        public bool IsPlaying(string name) => playing == name;
-        public void Stop() { playing = null; }
-    }
-    public class AnimationClip : Object { }
-    public class Animator : Behaviour
-    {
-        public void SetTrigger(string n) { }
-        public void SetBool(string n, bool v) { }
-        public void Play(string n) { }
     }
 
     public static class RenderSettings
@@ -155,7 +128,6 @@ namespace UnityEngine
         public static Material skybox;
         public static Color fogColor, ambientSkyColor, ambientEquatorColor, ambientGroundColor, ambientLight;
         public static float fogStartDistance, fogEndDistance, ambientIntensity = 1f;
-        public static bool fog;
         public static Rendering.AmbientMode ambientMode;
     }
 }

@@ -24,9 +24,7 @@ namespace UnityEngine
         public static int FrameCount { get; private set; }
         public static string CurrentScene { get; private set; }
         public static bool QuitRequested { get; internal set; }
-        public static Action<GameObject> OnGUIHook;
 
-        internal static IEnumerable<GameObject> LiveObjects => _objects.Where(o => !o._destroyed).ToList();
         public static IReadOnlyList<GameObject> Objects => _objects;
 
         public static void RegisterScene(string name, Action builder) { _sceneBuilders[name] = builder; }
@@ -402,7 +400,6 @@ namespace UnityEngine
             for (int i = 0; i < frames && !QuitRequested; i++) Frame();
         }
 
-        public static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
         public static IEnumerable<T> FindAll<T>() => _objects.Where(o => !o._destroyed).SelectMany(o => o._components).OfType<T>().ToList();
         public static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
     }
@@ -415,48 +412,36 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float deltaTime => FixedFrame * timeScale;
         public static float unscaledDeltaTime => FixedFrame;
-        public static float fixedDeltaTime => FixedFrame;
-        public static int frameCount => Engine.FrameCount;
-        public static float realtimeSinceStartup => unscaledTime;
         internal static void Advance() { time += deltaTime; unscaledTime += FixedFrame; }
         internal static void Reset() { time = 0; unscaledTime = 0; timeScale = 1; }
     }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum RuntimePlatform { Android, IPhonePlayer, LinuxPlayer }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
     public static class Application
     {
         public static int targetFrameRate = 60;
         public static string bundleIdentifier = "com.example.jumpwarrior";
-        public static string identifier => bundleIdentifier;
         public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static bool isEditor => false;
-        public static string persistentDataPath => AppContext.BaseDirectory;
         public static AsyncOperation LoadLevelAsync(string name) { Engine.RequestScene(name); return new AsyncOperation(); }
-        public static void LoadLevel(string name) { Engine.RequestScene(name); }
         public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
         public static void Quit() { Debug.Log("Application.Quit"); Engine.QuitRequested = true; }
     }
 
-    public enum KeyCode { None, Escape, Mouse0, Mouse1, Space, Return }
+    public enum KeyCode { None, Escape, Mouse0 }
 
     public static class Input
     {
-        static readonly HashSet<KeyCode> _down = new HashSet<KeyCode>(), _up = new HashSet<KeyCode>(), _held = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> _down = new HashSet<KeyCode>(), _up = new HashSet<KeyCode>();
         public static Vector3 mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
         /// <summary>Host side: presses a key; GetKeyDown is true for the next frame.</summary>
-        public static void Press(KeyCode k) { _down.Add(k); _held.Add(k); }
-        public static void Release(KeyCode k) { _up.Add(k); _held.Remove(k); }
+        public static void Press(KeyCode k) { _down.Add(k); }
+        public static void Release(KeyCode k) { _up.Add(k); }
         public static bool GetKeyDown(KeyCode k) => _down.Contains(k);
         public static bool GetKeyUp(KeyCode k) => _up.Contains(k);
-        public static bool GetKey(KeyCode k) => _held.Contains(k);
-        public static bool GetMouseButtonDown(int b) => b == 0 && GetKeyDown(KeyCode.Mouse0);
-        public static bool GetMouseButtonUp(int b) => b == 0 && GetKeyUp(KeyCode.Mouse0);
-        public static bool GetMouseButton(int b) => b == 0 && GetKey(KeyCode.Mouse0);
+
         internal static void EndFrame() { _down.Clear(); _up.Clear(); }
-        internal static void Reset() { _down.Clear(); _up.Clear(); _held.Clear(); mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0); }
+        internal static void Reset() { _down.Clear(); _up.Clear(); mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0); }
     }
 
     public static class Screen

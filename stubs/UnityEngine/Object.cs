@@ -17,7 +17,6 @@ namespace UnityEngine
         string _name = "";
 
         public virtual string name { get => _name; set => _name = value; }
-        public int GetInstanceID() => _id;
 
         static bool IsNull(Object o) => o is null || o._destroyed;
         public static bool operator ==(Object a, Object b)
@@ -33,7 +32,6 @@ namespace UnityEngine
 
         public static void Destroy(Object o) { Destroy(o, 0f); }
         public static void Destroy(Object o, float t) { if (!IsNull(o)) Engine.ScheduleDestroy(o, t); }
-        public static void DestroyImmediate(Object o) { if (!IsNull(o)) Engine.DestroyNow(o); }
         public static void DontDestroyOnLoad(Object o)
         {
             GameObject go = o as GameObject ?? (o as Component)?.gameObject;
@@ -51,8 +49,6 @@ namespace UnityEngine
             }
             return original;
         }
-        public static T FindObjectOfType<T>() where T : Object =>
-            Engine.LiveObjects.Where(g => g.activeInHierarchy).SelectMany(g => g._components).OfType<T>().FirstOrDefault();
     }
 
     public sealed class GameObject : Object
@@ -82,7 +78,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public bool activeSelf => _activeSelf;
         public bool activeInHierarchy => !_destroyed && !_isAsset && _activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value)
         {
@@ -102,23 +97,6 @@ namespace UnityEngine
             return null;
         }
         public T[] GetComponents<T>() => _components.Where(c => !c._destroyed).OfType<T>().ToArray();
-        public T GetComponentInChildren<T>()
-        {
-            foreach (var c in _components) if (c is T t && !c._destroyed) return t;
-            foreach (Transform child in transform._children.ToList())
-            {
-                T r = child.gameObject.GetComponentInChildren<T>();
-                if (r != null) return r;
-            }
-            return default;
-        }
-        public T[] GetComponentsInChildren<T>()
-        {
-            var list = new List<T>(GetComponents<T>());
-            foreach (Transform child in transform._children.ToList()) list.AddRange(child.gameObject.GetComponentsInChildren<T>());
-            return list.ToArray();
-        }
-
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type)
         {
@@ -131,8 +109,6 @@ namespace UnityEngine
             return c;
         }
 
-        public static GameObject Find(string name) => Engine.LiveObjects.FirstOrDefault(g => g.activeInHierarchy && g.name == name);
-        public static GameObject FindWithTag(string tag) => Engine.LiveObjects.FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
     }
 
     public class Component : Object
@@ -145,10 +121,7 @@ namespace UnityEngine
         public string tag { get => _gameObject.tag; set => _gameObject.tag = value; }
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
         public Component GetComponent(Type t) => _gameObject.GetComponent(t);
-        public T GetComponentInChildren<T>() => _gameObject.GetComponentInChildren<T>();
-        public T[] GetComponentsInChildren<T>() => _gameObject.GetComponentsInChildren<T>();
         public T[] GetComponents<T>() => _gameObject.GetComponents<T>();
-        public bool CompareTag(string t) => tag == t;
     }
 
     public class Behaviour : Component
@@ -164,7 +137,6 @@ namespace UnityEngine
                 if (this is MonoBehaviour mb && gameObject.activeInHierarchy && mb._awakened) Engine.Call(mb, value ? "OnEnable" : "OnDisable");
             }
         }
-        public bool isActiveAndEnabled => enabled && gameObject.activeInHierarchy;
     }
 
     public class Transform : Component, System.Collections.IEnumerable
@@ -224,7 +196,6 @@ namespace UnityEngine
             set => localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value;
         }
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale);
         public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
         public Vector3 right => rotation * Vector3.right;
@@ -237,9 +208,6 @@ namespace UnityEngine
             Vector3 l = Quaternion.Inverse(rotation) * (p - position);
             return new Vector3(s.x == 0 ? 0 : l.x / s.x, s.y == 0 ? 0 : l.y / s.y, s.z == 0 ? 0 : l.z / s.z);
         }
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-
-        public void Translate(Vector3 d) { position += rotation * d; }
         public void Rotate(float x, float y, float z) { localRotation = localRotation * Quaternion.Euler(x, y, z); }
         public void Rotate(Vector3 e) { Rotate(e.x, e.y, e.z); }
         public void LookAt(Transform t) { LookAt(t.position); }
@@ -271,7 +239,6 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine._done = true; }
         public void StopAllCoroutines() { foreach (var c in _coroutines) c._done = true; }
         public void Invoke(string methodName, float time) { StartCoroutine(Engine.InvokeLater(this, methodName, time)); }
-        public static void print(object o) { Debug.Log(o); }
     }
 
     public class YieldInstruction { }
@@ -280,7 +247,6 @@ namespace UnityEngine
         internal float _seconds;
         public WaitForSeconds(float seconds) { _seconds = seconds; }
     }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour _owner;
@@ -292,5 +258,5 @@ namespace UnityEngine
         internal int _minFrame;
         internal Coroutine _waitFor;
     }
-    public class AsyncOperation : YieldInstruction { public bool isDone; public float progress; public bool allowSceneActivation = true; }
+    public class AsyncOperation : YieldInstruction { public bool isDone; }
 }

@@ -91,8 +91,6 @@ namespace UnityEngine
         public static float GetFloat(string key, float d = 0f) => Values.TryGetValue(key, out var v) ? (v is float f ? f : v is int i ? i : d) : d;
         public static string GetString(string key, string d = "") => Values.TryGetValue(key, out var v) && v is string s ? s : d;
         public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) { Values.Remove(key); _dirty = true; }
-        public static void DeleteAll() { Values.Clear(); _dirty = true; }
         public static void Save() { _dirty = true; Flush(); }
 
         internal static void Flush()
@@ -191,8 +189,7 @@ namespace UnityEngine.Analytics
 
 namespace UnityEngine.SocialPlatforms
 {
-    public interface ILocalUser { bool authenticated { get; } void Authenticate(Action<bool> callback); }
-    public interface ISocialPlatform { ILocalUser localUser { get; } }
+    public interface ILocalUser { bool authenticated { get; } }
 }
 
 namespace UnityEngine
@@ -203,13 +200,10 @@ namespace UnityEngine
         class LocalUser : SocialPlatforms.ILocalUser
         {
             public bool authenticated => false;
-            public void Authenticate(Action<bool> callback) { callback(false); }
         }
-        public static SocialPlatforms.ISocialPlatform Active;
-        public static SocialPlatforms.ILocalUser localUser => Active?.localUser ?? new LocalUser();
+        public static SocialPlatforms.ILocalUser localUser => new LocalUser();
         public static void ShowLeaderboardUI() { Debug.Log("Social.ShowLeaderboardUI"); }
         public static void ShowAchievementsUI() { Debug.Log("Social.ShowAchievementsUI"); }
-        public static void ReportProgress(string id, double progress, Action<bool> callback) { callback(false); }
     }
 }
 
@@ -220,6 +214,5 @@ namespace UnityEngine
         // A stable identifier of this machine, as a device id is of a phone.
         public static string deviceUniqueIdentifier =>
             BitConverter.ToString(System.Security.Cryptography.SHA1.HashData(Encoding.UTF8.GetBytes(Environment.MachineName))).Replace("-", "").ToLowerInvariant();
-        public static string deviceModel => "Linux";
     }
 }

@@ -82,26 +82,6 @@ public class iTween : MonoBehaviour
         tw._toRot = dir.sqrMagnitude > 1e-8f ? Quaternion.LookRotation(dir) : tw._fromRot;
     }
 
-    public static void ShakePosition(GameObject target, Vector3 amount, float time)
-    {
-        var tw = Begin(target, "shake", Hash("time", time));
-        tw._from = tw._to = target.transform.localPosition;
-        tw._axes = new[] { true, true, true };
-        tw._isLocal = true;
-        tw._ease = EaseType.linear;
-        tw.StartCoroutine(tw.Shake(amount));
-    }
-
-    IEnumerator Shake(Vector3 amount)
-    {
-        while (_elapsed < _time)
-        {
-            float k = 1 - _elapsed / _time;
-            transform.localPosition = _from + new Vector3(UnityEngine.Random.Range(-amount.x, amount.x), UnityEngine.Random.Range(-amount.y, amount.y), UnityEngine.Random.Range(-amount.z, amount.z)) * k;
-            yield return null;
-        }
-    }
-
     static float Evaluate(EaseType e, float t)
     {
         switch (e)
@@ -123,7 +103,7 @@ public class iTween : MonoBehaviour
         float t = _time <= 0 ? 1 : Mathf.Clamp01(_elapsed / _time);
         float k = Evaluate(_ease, t);
         if (_kind == "rotate") transform.rotation = Quaternion.Slerp(_fromRot, _toRot, k);
-        else if (_kind != "shake")
+        else
         {
             Vector3 cur = _kind == "scale" ? transform.localScale : _isLocal ? transform.localPosition : transform.position;
             Vector3 v = Vector3.LerpUnclamped(_from, _to, k);
@@ -134,10 +114,6 @@ public class iTween : MonoBehaviour
             else if (_isLocal) transform.localPosition = v;
             else transform.position = v;
         }
-        if (t >= 1)
-        {
-            if (_kind == "shake") transform.localPosition = _from;
-            Destroy(this);
-        }
+        if (t >= 1) Destroy(this);
     }
 }
