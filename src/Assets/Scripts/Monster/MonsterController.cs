@@ -21,18 +21,15 @@ public class MonsterController : MonoBehaviour
     public long _exp;
     public int _gold;
     public bool _isDisplayUI = true;
-    //이벤트 타일 옆에 놓인 몬스터
-    public bool _isEventSide;
 
     private static readonly string[] _attackSoundKey = { "FrogAttack", "GoblinAttack", "Skeleton Attack" };
     private static readonly string[] _deathSoundKey = { "FrogDeath", "GoblinDeath", "Skeleton Death" };
 
-    public void InitMonster(MonsterType monsterType, BackgroundManager.BackgroundTheme theme, int level, bool isEventSide)
+    public void InitMonster(MonsterType monsterType, BackgroundManager.BackgroundTheme theme, int level)
     {
         _monsterType = monsterType;
         _themeType = theme;
         _monsterLevel = level;
-        _isEventSide = isEventSide;
 
         float hp = Constants._monsterStartHp[(int)monsterType];
         float attack = Constants._monsterStartAp[(int)monsterType];

@@ -89,7 +89,7 @@ public class TargetTileController : MonoBehaviour
                     MonsterController monsterCtrl = tileCtrl._monsterObj.AddComponent<MonsterController>();
                     MonsterController.MonsterType monsterType = type == TileType.TutorialMonsterTile ? MonsterController.MonsterType.Frog : (MonsterController.MonsterType)Random.Range(0, 3);
                     int level = type == TileType.TutorialMonsterTile ? 1 : Mathf.Min(100, 1 + createdIndex / 5 + targetIndex / 10);
-                    monsterCtrl.InitMonster(monsterType, theme, level, isEventSide);
+                    monsterCtrl.InitMonster(monsterType, theme, level);
                     if (type == TileType.TutorialMonsterTile)
                     {
                         AddChild(tile, "Arrow", top + new Vector3(0, 4, 0));
