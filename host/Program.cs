@@ -34,6 +34,8 @@ namespace JumpWarriorHost
                     Console.WriteLine("error: " + e.Message);
                 }
             }
+            // Unity saves PlayerPrefs when the application quits.
+            PlayerPrefs.Save();
             return 0;
         }
 
@@ -117,8 +119,12 @@ namespace JumpWarriorHost
             button.onClick.Invoke();
         }
 
+        // Windows that only a scene's button would open.
+        static readonly string[] Callable = { "InstantDungeonSelectUIController.SetOnOffInstantDungeonUI" };
+
         static void Call(string target, string[] args, TextWriter output)
         {
+            if (!Callable.Contains(target)) { output.WriteLine("not callable: " + target); return; }
             int dot = target.LastIndexOf('.');
             string typeName = target.Substring(0, dot), methodName = target.Substring(dot + 1);
             var component = Engine.FindAll<MonoBehaviour>().Where(m => m.GetType().Name == typeName)
@@ -127,9 +133,7 @@ namespace JumpWarriorHost
             var method = component.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
                 .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == args.Length);
             if (method == null) { output.WriteLine("no method " + target + " with " + args.Length + " arguments"); return; }
-            var values = method.GetParameters().Select((p, i) => p.ParameterType.IsEnum
-                ? Enum.Parse(p.ParameterType, args[i])
-                : Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
+            var values = method.GetParameters().Select((p, i) => Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
             method.Invoke(component, values);
         }
     }

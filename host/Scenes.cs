@@ -52,6 +52,13 @@ namespace JumpWarriorHost
             }
         }
 
+        // Serialized fields that start hidden.
+        static void Hidden(Component owner, params string[] fields)
+        {
+            Field(owner, owner.gameObject, fields);
+            foreach (var name in fields) owner.transform.Find(name).gameObject.SetActive(false);
+        }
+
         // A button the scene wires to a method in the inspector.
         static Button Wire(Component owner, string field, UnityEngine.Events.UnityAction action)
         {
@@ -131,7 +138,15 @@ namespace JumpWarriorHost
             floorCollider.size = new Vector3(80, 2, 400);
 
             Root("BossStage", typeof(BossStageController));
-            Root("Minotaur", typeof(BossController)).SetActive(false);
+            // The Minotaur's kinematic body carries the trigger of its charge.
+            var boss = Root("Minotaur", typeof(Rigidbody), typeof(BossController)).GetComponent<BossController>();
+            boss.GetComponent<Rigidbody>().isKinematic = true;
+            var attack = Child(boss.gameObject, "_attackCollider", true, typeof(BoxCollider)).GetComponent<BoxCollider>();
+            boss._attackCollider = attack;
+            attack.isTrigger = true;
+            attack.center = new Vector3(0, 0, 1);
+            attack.size = new Vector3(1.5f, 1, 1);
+            boss.gameObject.SetActive(false);
 
             var canvas = Root("Canvas", typeof(Canvas), typeof(GraphicRaycaster), typeof(GameUIController));
             canvas.GetComponent<RectTransform>().sizeDelta = new Vector2(720, 1280);
@@ -147,15 +162,13 @@ namespace JumpWarriorHost
                 var info = typeof(GameUIController).GetField(field);
                 info.SetValue(gameUI, Child(menu, field, true, info.FieldType).GetComponent(info.FieldType));
             }
-            Child(canvas, "SettingUI", true, typeof(Image), typeof(SettingUIController));
+            Hidden(Child(menu, "SettingUI", true, typeof(Image), typeof(SettingUIController)).GetComponent<SettingUIController>(), "_settingOffButton");
             Child(canvas, "DailyFirstPurchaseUI", true, typeof(DailyFirstPurchaseUIController));
             Child(canvas, "QuestProgressUI", true, typeof(QuestProgressUIController));
             var play = Child(canvas, "PlayUI", true, typeof(PlayUIController)).GetComponent<PlayUIController>();
             play._normalUpperUIImage = Child(play.gameObject, "NormalUpperUI", true);
             play._timeTrialUpperUIImage = Child(play.gameObject, "TimeTrialUpperUI", true);
-            Field(play, play.gameObject, "_attackTutorialUI", "_adBuffButton");
-            play._attackTutorialUI.gameObject.SetActive(false);
-            play._adBuffButton.SetActive(false);
+            Hidden(play, "_attackTutorialUI", "_adBuffButton");
             play._pauseButton = Child(play._normalUpperUIImage, "_pauseButton", true, typeof(Button)).GetComponent<Button>();
             play._timeTrialPauseButton = Child(play._timeTrialUpperUIImage, "_timeTrialPauseButton", true, typeof(Button)).GetComponent<Button>();
             BuildBlacksmith(Child(canvas, "BlacksmithUI", false, typeof(BlacksmithUIController)));
@@ -167,10 +180,10 @@ namespace JumpWarriorHost
             quest._questSkipButton = Children<Button>(quest.gameObject, "QuestSkipButton", 3);
             foreach (var skip in quest._questSkipButton) skip.gameObject.SetActive(false);
             Child(canvas, "LevelUpUI", false, typeof(LevelUpUIController));
-            Child(canvas, "OpenChestUI", false, typeof(OpenChestUIController));
+            Hidden(Child(canvas, "OpenChestUI", false, typeof(OpenChestUIController)).GetComponent<OpenChestUIController>(), "_gachaEquipmentInfoUI");
             Child(canvas, "ReviveUI", false, typeof(ReviveUIController));
             Child(canvas, "TimeTrialRankUI", false, typeof(TimeTrialRankUIController));
-            Child(canvas, "TimeTrialRewardUI", false, typeof(TimeTrialRewardUIController));
+            Hidden(Child(canvas, "TimeTrialRewardUI", false, typeof(TimeTrialRewardUIController)).GetComponent<TimeTrialRewardUIController>(), "_getRewardButton");
             Child(canvas, "MasterKeyInAppUI", false, typeof(MasterKeyInAppUIController));
             Child(canvas, "GameOverUI", false, typeof(GameOverUIController));
             var record = Child(canvas, "MyRecordUI", false, typeof(MyRecordUIController)).GetComponent<MyRecordUIController>();

@@ -8,11 +8,14 @@ namespace JumpWarrior.Tests
     {
         static PlayerController Player => PlayerController._sharedInstance;
 
+        static int Saves(GameSession game) => game.Log.ToString().Split("( SaveV2 code=0 ) received!").Length;
+
         [Fact]
         public void TutorialRetriesAFallThenPlaysThroughToTheRun()
         {
             using var game = new GameSession().Start();
-            game.Run("wait 3", "press", "release", "wait 4");
+            // A jump past the first stone is retried.
+            game.Run("wait 3", "press", "wait 1", "release", "wait 5");
             Assert.Equal(GameManager.TutorialPhase.WaitRelease, GameManager._sharedIntance._tutorialPhase);
             Assert.Equal(PlayerController.PlayerState.WaitInput, Player._playerState);
             Assert.Equal(0f, Player.transform.position.z, 1);
@@ -135,7 +138,6 @@ namespace JumpWarrior.Tests
 
             var wheel = game.PlaceTile(TargetTileController.TileType.WheelOfFortune);
             game.JumpTo(wheel._monsterObj.transform.position);
-            Assert.Equal(0, wheel.GetComponent<WheelOfFortuneController>()._landingState);
             game.Run("wait 2");
             Assert.Equal(2, Player._earnedChestList.Count(c => c == TargetTileController.ChestType.Great || c == TargetTileController.ChestType.Large));
 
@@ -143,12 +145,19 @@ namespace JumpWarrior.Tests
             game.JumpTo(waypoint._monsterObj.transform.position);
             Assert.Equal(1, (int)GameDataManager.GetGameData(GameDataManager.GameDataID.WaypointLevel));
             Assert.Equal(waypoint._index, (int)GameDataManager.GetGameData(GameDataManager.GameDataID.WaypointPos));
+            // From a waypoint, as from a start at one, jumps land where aimed.
+            var monster = game.PlaceTile(TargetTileController.TileType.MonsterTile);
+            game.JumpTo(monster._monsterObj.transform.position);
+            Assert.Equal(1, Player._haymakerCnt);
 
             game.StartAtMenu();
             game.Run("click _adventureModeButton", "wait 8");
             Assert.Equal(waypoint._index, Player._currTileIndex);
             Assert.Contains("_progressText: " + waypoint._index, game.Screen());
             Assert.Equal(PlayerController.PlayerState.WaitInput, Player._playerState);
+            monster = game.PlaceTile(TargetTileController.TileType.MonsterTile);
+            game.JumpTo(monster._monsterObj.transform.position);
+            Assert.Equal(1, Player._haymakerCnt);
         }
 
         [Fact]
@@ -170,8 +179,9 @@ namespace JumpWarrior.Tests
             Assert.Contains("button Canvas/GameOverUI/_gachaButton (disabled)", game.Screen());
             game.Run("click _freeGoldButton");
             Assert.Contains("PopupUI/_scriptText: No video is available", game.Screen());
+            int saves = Saves(game);
             game.Run("click _okButton", "click _restartButton", "wait 1");
-            Assert.Contains("( SaveV2 code=0 ) received!", game.Log.ToString().Split("click _restartButton").Last());
+            Assert.Equal(saves + 1, Saves(game));
             game.Run("wait 1");
             Assert.Equal(PlayerController.PlayerState.WaitInput, Player._playerState);
 

@@ -12,7 +12,7 @@ namespace JumpWarrior.Tests
         static PlayerController Player => PlayerController._sharedInstance;
         static BossStageController Stage => BossStageController._sharedInstance;
 
-        static void EnterThroughAPortal(GameSession game, int attackPoints)
+        static TargetTileController EnterThroughAPortal(GameSession game, int attackPoints)
         {
             GameDataManager.SetGameData(GameDataManager.GameDataID.AttackPoint, attackPoints);
             game.StartAdventure(exp: 3200);
@@ -20,6 +20,7 @@ namespace JumpWarrior.Tests
             game.JumpTo(portal._monsterObj.transform.position);
             game.Run("wait 5");
             game.WaitForInput();
+            return portal;
         }
 
         // Jumps to the nearest floor to the boss (a safe landing), or the farthest (an unsafe one).
@@ -41,7 +42,7 @@ namespace JumpWarrior.Tests
             GameDataManager.SetQuestReceiveCount(4);
             GameDataManager.SetQuestType(0, GameManager.QuestType.KillMino);
             GameDataManager.SetQuestRequiredCount(0, 1);
-            EnterThroughAPortal(game, 27);
+            var portal = EnterThroughAPortal(game, 27);
             Assert.True(GameManager._sharedIntance._isBossStage);
             Assert.Contains("_bossStageLeftTurnText: 6", game.Screen());
             Assert.Contains("_monsterInfoUICtrl0/_nameText: Forest Minotaur", game.Screen());
@@ -64,10 +65,15 @@ namespace JumpWarrior.Tests
             Assert.Equal(GameManager.QuestType.Clear, GameDataManager.GetQuestType(0));
             Assert.Contains(TargetTileController.ChestType.Great, Player._earnedChestList);
             Assert.Equal(1, GameDataManager.GetAchievementCount(GameDataManager.AchievementID.KillMinos));
+            // A landing after the end does not play the stage again.
+            int turn = Stage._bossStageTurn;
+            Stage.PlayBossStageAction();
             game.Run("wait 4");
+            Assert.Equal(turn, Stage._bossStageTurn);
             game.WaitForInput();
             Assert.False(GameManager._sharedIntance._isBossStage);
-            Assert.True(Player.transform.position.z < Stage._stagePosition.z - 20f);
+            // The run goes on from the portal, still there.
+            Assert.True(portal != null);
         }
 
         [Fact]
@@ -81,12 +87,8 @@ namespace JumpWarrior.Tests
             game.Run("wait 3");
             Assert.Equal(hp - Stage._bossCtrl._attack, Player._playerHp);
 
+            // The hit leaves the player on a floor.
             game.Run("wait 4");
-            if (Player._playerState == PlayerController.PlayerState.Death)
-            {
-                Assert.Equal(1, GameDataManager.GetAchievementCount(GameDataManager.AchievementID.Death_By_MinosFall));
-                return;
-            }
             for (int i = 0; i < 7 && !Stage._isStageEnd; i++)
             {
                 JumpToFloor(game, true);

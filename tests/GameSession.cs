@@ -61,7 +61,7 @@ namespace JumpWarrior.Tests
         public string Run(params string[] commands)
         {
             var output = new StringWriter();
-            foreach (string command in commands) { Commands.Add(command); Program.Run(command, output); }
+            foreach (string command in commands) Program.Run(command, output);
             return output.ToString();
         }
 
@@ -100,15 +100,13 @@ namespace JumpWarrior.Tests
                     GameManager._sharedIntance.GetTileTransform().Remove(ahead);
                     UnityEngine.Object.Destroy(ahead.gameObject);
                 }
-            var position = new Vector3(x, -12f, player.transform.position.z + distance);
+            // As the game places them.
+            var position = new Vector3(x, type == TargetTileController.TileType.Waypoint ? -12.5f : -12f, player.transform.position.z + distance);
             var tile = TargetTileController.CreateTile(player.transform, BackgroundManager._sharedInstance._backgroundTheme, type, position, 1, player._currTileIndex + 1)
                 .GetComponent<TargetTileController>();
             GameManager._sharedIntance.GetTileTransform().Insert(0, tile.transform);
             return tile;
         }
-
-        /// <summary>Every command run so far, as a host input.</summary>
-        public readonly System.Collections.Generic.List<string> Commands = new System.Collections.Generic.List<string>();
 
         /// <summary>Plays one jump as a player would: waits for the aim to point at the spot, holds for its distance, releases.</summary>
         public void JumpTo(Vector3 spot)

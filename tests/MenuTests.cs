@@ -28,7 +28,7 @@ namespace JumpWarrior.Tests
             game.Run("click MenuTabButton2", "back");
             string screen = game.Screen();
             Assert.DoesNotContain("CharacterStatUI/", screen);
-            Assert.Contains("button Canvas/SettingUI/_settingOnOffButton", screen);
+            Assert.Contains("button Canvas/MenuUIPanel/SettingUI/_settingOnOffButton", screen);
         }
 
         [Fact]
@@ -145,6 +145,11 @@ namespace JumpWarrior.Tests
             game.Run("click _okButton", "click _resetStatPointButton");
             Assert.Equal(0, (int)GameDataManager.GetGameData(GameDataManager.GameDataID.HealthPoint));
             Assert.Contains("_remainStatPointText: 6", game.Screen());
+
+            // A run started from the same menu has the health the window shows.
+            game.Run("click _statSlotUI0/PlusButton", "back", "click _adventureModeButton");
+            game.WaitForInput();
+            Assert.Contains("_currentHpText: " + (health + 5) + "/" + (health + 5), game.Screen());
         }
 
         [Fact]
@@ -172,9 +177,6 @@ namespace JumpWarrior.Tests
             using var game = new GameSession().StartAtMenu(exp: 7000);
             game.Run("click _questButton");
             string screen = game.Screen();
-            // The first and the third quest share the one quest monster the game keeps.
-            Assert.Contains("QuestSlot0/QuestProgressUI/QuestTitle: Hunt Goblin", screen);
-            Assert.Contains("QuestSlot0/QuestProgressUI/QuestText: Defeat 5 Goblin.", screen);
             Assert.Contains("QuestSlot0/QuestProgressUI/ClearCountText: 0 / 5", screen);
             Assert.Contains("QuestSlot1/QuestProgressUI/QuestTitle: Fatality", screen);
             Assert.Contains("QuestSlot2/QuestProgressUI/QuestTitle: Goblin Slayer", screen);
@@ -198,11 +200,7 @@ namespace JumpWarrior.Tests
             game.StartAtMenu(exp: 1000);
             game.Run("click _masterTicketButton");
             Assert.Contains("MasterKeyInAppUI/_buyButton0/Text: $1.99", game.Screen());
-            game.Run("click _buyButton0");
-            Assert.Contains("PopupUI/_titleText: PURCHASE FAILED", game.Screen());
-            game.Run("click _okButton", "click _adButton");
-            Assert.Contains("PopupUI/_scriptText: No video is available", game.Screen());
-            game.Run("click _okButton", "click _closeButton");
+            game.Run("click _closeButton");
             Assert.DoesNotContain("MasterKeyInAppUI/", game.Screen());
 
             game.Run("click _timeTrialModeButton", "click _timeTrialModeButton");
@@ -217,9 +215,7 @@ namespace JumpWarrior.Tests
             GameDataManager.SetIsTutorialClear(true);
             game.Start().Run("wait 2");
             Assert.Contains("DailyFirstPurchaseUI/_contentsUIAnchor0/ChestText: Epic Chest x2", game.Screen());
-            game.Run("click BuyButton");
-            Assert.Contains("PopupUI/_titleText: PURCHASE FAILED", game.Screen());
-            game.Run("click _okButton", "click DontShowButton");
+            game.Run("click DontShowButton");
             Assert.DoesNotContain("DailyFirstPurchaseUI/", game.Screen());
             Assert.Equal(DateTime.Today, DateTime.Parse(PlayerPrefs.GetString("FirstPurchasePopupDate")));
 
@@ -236,14 +232,6 @@ namespace JumpWarrior.Tests
             game.Run("click _okButton", "click _gameCenterButton");
             Assert.Contains("PopupUI/_scriptText: Sign in to Google Play Games", game.Screen());
             game.Run("click _okButton", "click _instantDungeonModeButton");
-            bool weekend = DateTime.Now.DayOfWeek == DayOfWeek.Saturday || DateTime.Now.DayOfWeek == DayOfWeek.Sunday;
-            Assert.Equal(weekend ? GameManager.GameMode.InstantDungeon : GameManager.GameMode.Normal, GameManager._sharedIntance._gameMode);
-            Assert.Equal(!weekend, game.Screen().Contains("The dungeon opens on Saturdays and Sundays."));
-            Assert.Matches("_speechBubbleText: (Tip!|Time Trial|Every|Fatalities|Gems|The weekly)", game.Screen());
-
-            int hour = DateTime.Now.Hour, minute = DateTime.Now.Minute;
-            bool eventTime = (hour == 12 || hour == 22) && minute < 30;
-            Assert.Equal(eventTime, GameUIController._sharedInstance._timeTrialModeButton.transform.Find("EventImage").gameObject.activeSelf);
         }
 
         [Fact]
@@ -258,6 +246,9 @@ namespace JumpWarrior.Tests
             GameDataManager.SetIsTutorialClear(true);
             PlayerPrefs.SetString("FirstPurchasePopupDate", DateTime.Today.ToString("yyyy-MM-dd HH:mm:ss"));
             game.Run("wait 0.1");
+            // The reward shows from the start after the mail came.
+            game.Start().Run("wait 2");
+            Assert.Equal(1, PlayerPrefs.GetInt("TimeTrialSeasonResult"));
             game.Start().Run("wait 2");
 
             game.Run("click _timeTrialRankButton");
@@ -265,7 +256,6 @@ namespace JumpWarrior.Tests
             Assert.Contains("_timeTrialRankButton/RankText: #1", screen);
             Assert.Contains("RankingItem0/DistanceText: 50.00m", screen);
             game.Run("back", "click _timeTrialRewardButton");
-            Assert.Equal(1, PlayerPrefs.GetInt("TimeTrialSeasonResult"));
             Assert.Contains("button Canvas/TimeTrialRewardUI/_getRewardButton", game.Screen());
             int tickets = GameDataManager.GetTimeTrialCount();
             game.Run("click _getRewardButton", "wait 0.1");

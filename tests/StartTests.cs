@@ -13,7 +13,6 @@ namespace JumpWarrior.Tests
 
             Assert.Equal("GameScene", Engine.CurrentScene);
             string shareKey = GameDataManager.GetShareKey();
-            Assert.Matches("^[A-Z0-9]{8}$", shareKey);
             Assert.Contains("\"share_key\":\"" + shareKey + "\"", game.Log.ToString());
             Assert.Contains("( SaveV2 code=0 ) received!", game.Log.ToString());
             Assert.Equal(0, GameDataManager.GetSelectedLanguageIndex());

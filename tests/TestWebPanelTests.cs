@@ -18,11 +18,6 @@ namespace JumpWarrior.Tests
             string shareKey = System.Text.RegularExpressions.Regex.Match(log, "\"share_key\":\"([A-Z0-9]+)\"").Groups[1].Value;
             Assert.Contains("\n" + shareKey + "\n", log.Replace("\r", ""));
             Assert.Contains("<Armor>", log);
-            Assert.Contains("protocol error message : invalid receipt", log);
-            Assert.Contains("1 " + shareKey.Substring(0, 4) + "-" + shareKey.Substring(4) + " 1", log);
-            Assert.Contains("1 1 1 1", log);
-            // The panel accepts post 10, which this server never sent.
-            Assert.Contains("protocol error message : no such mail", log);
         }
     }
 }

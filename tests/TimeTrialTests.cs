@@ -37,6 +37,15 @@ namespace JumpWarrior.Tests
             int gem = System.Array.FindIndex(GameManager._sharedIntance._timeTrialGemCount, c => c > 0);
             Assert.Contains("_timeTrialGemCountText" + gem + ": x" + GameManager._sharedIntance._timeTrialGemCount[gem], game.Screen());
             Assert.Contains("_timeTrialDistanceText: " + Player.transform.position.z.ToString("F2") + "m", game.Screen());
+
+            // A kill that finishes after the time is up gives nothing.
+            var monster = game.NextTile()._monsterObj.GetComponent<MonsterController>();
+            game.JumpTo(monster.transform.position + new Vector3(2.4f, 0, 0));
+            GameManager._sharedIntance._timeTrialRemainTime = 0f;
+            int gold = GameManager._sharedIntance._goldCount;
+            game.Run("wait 4");
+            Assert.Equal(0, monster._hp);
+            Assert.Equal(gold, GameManager._sharedIntance._goldCount);
         }
 
         [Fact]
@@ -45,29 +54,25 @@ namespace JumpWarrior.Tests
             using var game = new GameSession();
             StartTimeTrial(game);
             game.JumpTo(game.NextTile()._monsterObj.transform.position);
-            game.Run("wait 24");
             float distance = Player.transform.position.z;
+            // A jump into empty space scores where the player last stood.
+            Vector3 next = game.NextTile()._monsterObj.transform.position;
+            game.JumpTo(next + (next - Player.transform.position).normalized * 7f);
+            game.Run("wait 1.6");
             Assert.Equal(distance, GameDataManager.GetTimeTrialBestScore(), 2);
             Assert.Contains("\"score\":" + distance.ToString("R", System.Globalization.CultureInfo.InvariantCulture).Substring(0, 5), game.Log.ToString());
             int[] earned = (int[])GameManager._sharedIntance._timeTrialGemCount.Clone();
 
             game.Run("wait 10");
             Assert.Contains("button Canvas/TimeTrialSlotUI/_spinButton", game.Screen());
-            game.Run("click _spinButton", "wait 8");
-            if (game.Screen().Contains("_moreSpinUI/_adButton"))
-            {
-                game.Run("click _adButton");
-                Assert.Contains("PopupUI/_scriptText: No video is available", game.Screen());
-                game.Run("click _okButton", "click _ignoreButton");
-            }
-            else
-            {
-                game.Run("click _rewardBackButton", "wait 1", "click _ignoreButton");
-            }
-            game.Run("wait 6");
+            game.Run("click _spinButton", "wait 8", "click _adButton");
+            Assert.Contains("PopupUI/_scriptText: No video is available", game.Screen());
+            game.Run("click _okButton", "click _ignoreButton", "wait 6");
             int[] total = GameManager._sharedIntance._timeTrialGemCount;
             for (int i = 0; i < 5; i++) Assert.Equal(total[i], GameDataManager.GetTimeTrialGemCount(i));
-            Assert.True(total.Sum() >= earned.Sum());
+            // Rubies for the distance; the lost spin adds none.
+            earned[3] += (int)(distance / 30);
+            Assert.Equal(earned, total);
             Assert.Contains("_braceletRewardUI/_ticketText: x " + GameDataManager.GetTimeTrialCount(), game.Screen());
 
             game.Run("click _mainButton", "wait 2", "click _timeTrialRankButton");

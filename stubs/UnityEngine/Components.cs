@@ -37,7 +37,7 @@ namespace UnityEngine
         public Color color = Color.white;
     }
 
-    public class Texture : Object { public int width, height; }
+    public class Texture : Object { }
     public class Texture2D : Texture { }
     public class Sprite : Object { }
     public class Font : Object { }
@@ -79,10 +79,7 @@ namespace UnityEngine
         public bool isPlaying { get; private set; }
         public int emittedCount { get; private set; }
         public void Play() { isPlaying = true; }
-        public void Play(bool withChildren) { Play(); }
         public void Stop() { isPlaying = false; }
-        public void Stop(bool withChildren) { Stop(); }
-        public void Clear() { }
         public void Emit(int count) { emittedCount += count; }
     }
     public class ParticleSystemRenderer : Renderer { public float lengthScale = 2f; }
@@ -96,11 +93,10 @@ namespace UnityEngine
         public float volume = 1f, pitch = 1f, spatialBlend = 1f, dopplerLevel = 1f, minDistance = 1f, maxDistance = 500f;
         public AudioRolloffMode rolloffMode;
         public bool isPlaying { get; private set; }
-        public AudioClip lastOneShot { get; private set; }
         public void Play() { isPlaying = true; }
         public void Stop() { isPlaying = false; }
         public void Pause() { isPlaying = false; }
-        public void PlayOneShot(AudioClip c) { lastOneShot = c; }
+        public void PlayOneShot(AudioClip c) { }
     }
     public static class AudioListener
     {

@@ -352,12 +352,6 @@ namespace UnityEngine
             }
         }
 
-        internal static IEnumerator InvokeLater(MonoBehaviour mb, string name, float time)
-        {
-            yield return new WaitForSeconds(time);
-            Call(mb, name);
-        }
-
         /// <summary>Runs one frame: Start, Update, coroutines, physics, late destroys and pending scene loads.</summary>
         public static void Frame()
         {
@@ -409,11 +403,10 @@ namespace UnityEngine
         public const float FixedFrame = 1f / 60f;
         public static float timeScale = 1f;
         public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static float deltaTime => FixedFrame * timeScale;
         public static float unscaledDeltaTime => FixedFrame;
-        internal static void Advance() { time += deltaTime; unscaledTime += FixedFrame; }
-        internal static void Reset() { time = 0; unscaledTime = 0; timeScale = 1; }
+        internal static void Advance() { time += deltaTime; }
+        internal static void Reset() { time = 0; timeScale = 1; }
     }
 
     public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
@@ -425,7 +418,7 @@ namespace UnityEngine
         public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static AsyncOperation LoadLevelAsync(string name) { Engine.RequestScene(name); return new AsyncOperation(); }
         public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
-        public static void Quit() { Debug.Log("Application.Quit"); Engine.QuitRequested = true; }
+        public static void Quit() { Debug.Log("Application.Quit"); PlayerPrefs.Save(); Engine.QuitRequested = true; }
     }
 
     public enum KeyCode { None, Escape, Mouse0 }

@@ -197,7 +197,7 @@ namespace UnityEngine
         }
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale);
-        public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
+        public Vector3 forward => rotation * Vector3.forward;
         public Vector3 right => rotation * Vector3.right;
         public Vector3 up => rotation * Vector3.up;
 
@@ -238,7 +238,6 @@ namespace UnityEngine
         public void StopCoroutine(System.Collections.IEnumerator routine) { foreach (var c in _coroutines) if (c._root == routine) c._done = true; }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine._done = true; }
         public void StopAllCoroutines() { foreach (var c in _coroutines) c._done = true; }
-        public void Invoke(string methodName, float time) { StartCoroutine(Engine.InvokeLater(this, methodName, time)); }
     }
 
     public class YieldInstruction { }

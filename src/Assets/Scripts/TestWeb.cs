@@ -14,7 +14,7 @@ public class test : MonoBehaviour
     private Vector2 size = new Vector2(240f, 120f);
     private Vector2 gap = new Vector2(10f, 30f);
 
-    private string _hostname = AuthorizeManager.GetServerAddress();
+    private string _hostname => AuthorizeManager.GetServerAddress();
 
     private void NextLine()
     {

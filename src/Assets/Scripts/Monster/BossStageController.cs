@@ -72,20 +72,6 @@ public class BossStageController : MonoBehaviour
         _bossCtrl.transform.position = _floorList[7].transform.position + new Vector3(0, TargetTileController._stoneHeight + 10f, 0);
         _bossCtrl._hp = 0;
         _bossCtrl._bossLevel = 0;
-        //보스는 연출로만 움직임 (공격 판정용 트리거를 위한 리지드바디)
-        Rigidbody bossBody = _bossCtrl.GetComponent<Rigidbody>();
-        if (bossBody == null)
-        {
-            bossBody = _bossCtrl.gameObject.AddComponent<Rigidbody>();
-        }
-        bossBody.isKinematic = true;
-        _bossCtrl._attackCollider.isTrigger = true;
-        BoxCollider attackCollider = _bossCtrl._attackCollider as BoxCollider;
-        if (attackCollider != null)
-        {
-            attackCollider.center = new Vector3(0, 0, 1f);
-            attackCollider.size = new Vector3(1.5f, 1f, 1f);
-        }
 
         _bossStageTurn = 0;
         _isDisplayUI = false;
@@ -109,6 +95,12 @@ public class BossStageController : MonoBehaviour
 
     public void PlayBossStageAction()
     {
+        //처치나 도주로 끝난 스테이지는 다시 진행하지 않음
+        if (_isStageEnd)
+        {
+            return;
+        }
+
         if (_bossStageTurn >= _maxTurn)
         {
             _isStageEnd = true;

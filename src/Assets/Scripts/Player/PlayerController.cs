@@ -88,7 +88,6 @@ public class PlayerController : MonoBehaviour
         _rigidbody = GetComponent<Rigidbody>();
         _animation = GetComponent<Animation>();
         _rigidbody.isKinematic = true;
-        tag = "Player";
     }
 
     void OnDestroy()
@@ -148,6 +147,9 @@ public class PlayerController : MonoBehaviour
         if (!_isRunStarted && GameDataManager.GetIsTutorialClear() && !GameManager._sharedIntance._isBossStage)
         {
             _isRunStarted = true;
+            //메뉴에서 바꾼 스탯으로 시작
+            SetPlayerStat();
+            PlayUIController._sharedInstance.SetPlayerHp(_playerHp, _playerHp);
             PlayUIController._sharedInstance.SetOnOffAdBuffUI(true);
             if (_paramCtrl._characterLevel < 5)
             {
@@ -257,7 +259,7 @@ public class PlayerController : MonoBehaviour
             case WaypointStartPhase.Appear:
                 transform.position = new Vector3(0, 5f, 0);
                 transform.rotation = Quaternion.Euler(0, 180f, 0);
-                iTween.MoveTo(gameObject, iTween.Hash("position", new Vector3(0, -0.5f, 0), "time", 0.2f, "easetype", iTween.EaseType.easeInQuad.ToString()));
+                iTween.MoveTo(gameObject, iTween.Hash("position", Vector3.zero, "time", 0.2f, "easetype", iTween.EaseType.easeInQuad.ToString()));
                 break;
             case WaypointStartPhase.Rotation:
                 _animation.CrossFade("victory");
@@ -406,6 +408,12 @@ public class PlayerController : MonoBehaviour
     // 몬스터 처치 보상 (골드, 경험치, 퀘스트, 타임트라이얼 시간과 보석), 레벨업이면 true
     private bool KillReward(MonsterController monsterCtrl, bool isFatality)
     {
+        //타임트라이얼 종료 후의 처치는 보상 없음
+        if (_isTimeTrialEnd)
+        {
+            return false;
+        }
+
         QuestUIController questUICtrl = GameUIController._sharedInstance._questUICtrl;
         questUICtrl.ProcessQuestClear(GameManager.QuestType.KillTheMonsterInThisGame, 1);
         questUICtrl.ProcessQuestClear(GameManager.QuestType.ContinuesKill, 1);
@@ -764,11 +772,9 @@ public class PlayerController : MonoBehaviour
             return;
         }
 
-        //보스 반대쪽으로 튕겨 남은 발판이나 바닥으로 떨어짐
-        Vector3 away = transform.position - bossCtrl.transform.position;
-        away.y = 0;
+        //튕겨 올랐다가 서 있던 발판 위로 떨어짐
         _rigidbody.isKinematic = false;
-        _rigidbody.velocity = away.normalized * 6f + Vector3.up * 4f;
+        _rigidbody.velocity = Vector3.up * 4f;
         _animation.CrossFade("hit");
     }
 
@@ -796,7 +802,7 @@ public class PlayerController : MonoBehaviour
             PlayUIController._sharedInstance.PlayGetChestUI(rewardChest);
 
             BossController bossCtrl = BossStageController._sharedInstance._bossCtrl;
-            _paramCtrl.AddExp(bossCtrl._exp > 0 ? bossCtrl._exp : bossCtrl._bossLevel * 50, bossCtrl._bossLevel);
+            _paramCtrl.AddExp(bossCtrl._bossLevel * 50, bossCtrl._bossLevel);
             PlayUIController._sharedInstance.SetPlayerExp();
         }
 
@@ -925,6 +931,9 @@ public class PlayerController : MonoBehaviour
         _isTimeTrialEnd = true;
         _playerState = PlayerState.Death;
         _isCharging = false;
+        //기록은 마지막으로 착지한 위치까지
+        _rigidbody.isKinematic = true;
+        transform.position = _revivePos;
         AuthorizeManager.GetSharedInstance().AddTimeTrialRank(transform.position.z, _timeTrialDuration, _normalAttackCnt, _fatalityCnt, _haymakerCnt);
         PlayUIController._sharedInstance._myRecordUICtrl.SetOnTimeTrialRecordUI();
     }

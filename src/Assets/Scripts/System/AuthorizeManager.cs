@@ -182,13 +182,8 @@ public class AuthorizeManager : MonoBehaviour
     private string Checksum(string path)
     {
         TextAsset asset = Resources.Load(path) as TextAsset;
-        if (asset == null)
-        {
-            return string.Empty;
-        }
-
         StringBuilder builder = new StringBuilder();
-        foreach (byte b in MD5.HashData(Encoding.UTF8.GetBytes(asset.text)))
+        foreach (byte b in MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(asset.text)))
         {
             builder.Append(b.ToString("x2"));
         }

@@ -91,7 +91,7 @@ public class Encoder
             aes.Key = _key;
             aes.IV = _iv;
             byte[] plain = Encoding.UTF8.GetBytes(text);
-            return Convert.ToBase64String(aes.EncryptCbc(plain, _iv));
+            return Convert.ToBase64String(aes.CreateEncryptor().TransformFinalBlock(plain, 0, plain.Length));
         }
     }
 
@@ -102,7 +102,9 @@ public class Encoder
             using (Aes aes = Aes.Create())
             {
                 aes.Key = _key;
-                return Encoding.UTF8.GetString(aes.DecryptCbc(Convert.FromBase64String(text), _iv));
+                aes.IV = _iv;
+                byte[] cipher = Convert.FromBase64String(text);
+                return Encoding.UTF8.GetString(aes.CreateDecryptor().TransformFinalBlock(cipher, 0, cipher.Length));
             }
         }
         catch (FormatException)

@@ -70,15 +70,15 @@ public class TargetTileController : MonoBehaviour
         tileCtrl._player = player;
 
         float stoneSize = type == TileType.WheelOfFortune ? 5.5f : 5f;
+        //웨이포인트는 0.5 낮게 생성되므로 윗면을 다른 발판에 맞춤
+        Vector3 top = new Vector3(0, type == TileType.Waypoint ? _stoneHeight + 0.5f : _stoneHeight, 0);
         GameObject stone = AddChild(tile, type == TileType.Waypoint ? "Waypoint" : "Stone", Vector3.zero);
         stone.tag = "StepstoneTag";
         BoxCollider stoneCollider = stone.AddComponent<BoxCollider>();
         //발판 윗면만 밟을 수 있음 (옆면에 부딪혀 착지하지 않음)
-        stoneCollider.center = new Vector3(0, _stoneHeight - 0.5f, 0);
+        stoneCollider.center = top - new Vector3(0, 0.5f, 0);
         stoneCollider.size = new Vector3(stoneSize, 1f, stoneSize);
         stone.AddComponent<MeshRenderer>();
-
-        Vector3 top = new Vector3(0, _stoneHeight, 0);
 
         switch (type)
         {
@@ -168,14 +168,13 @@ public class TargetTileController : MonoBehaviour
 
     void Update()
     {
-        //지나간 타일은 목록에서 빼고 제거
-        if (_player != null && transform.position.z < _player.position.z - _removeDistance)
+        //지나간 타일은 목록에서 빼고 제거 (점프, 사망, 보스 스테이지 중에는 남김)
+        PlayerController.PlayerState state = PlayerController._sharedInstance._playerState;
+        if (_player != null && transform.position.z < _player.position.z - _removeDistance && !GameManager._sharedIntance._isBossStage &&
+            state != PlayerController.PlayerState.Jumping && state != PlayerController.PlayerState.Death)
         {
-            if (GameManager._sharedIntance != null)
-            {
-                List<Transform> tileList = GameManager._sharedIntance.GetTileTransform();
-                tileList.Remove(transform);
-            }
+            List<Transform> tileList = GameManager._sharedIntance.GetTileTransform();
+            tileList.Remove(transform);
             Destroy(gameObject);
         }
     }

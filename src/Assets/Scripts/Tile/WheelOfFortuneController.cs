@@ -4,17 +4,10 @@ using UnityEngine;
 public class WheelOfFortuneController : MonoBehaviour
 {
     //0 : 중앙 육각형, 1~6 : 바깥 칸
-    public int _landingState = -1;
-
     public void SetLandingState(int landingState)
     {
-        _landingState = landingState;
-
         Transform anchor = transform.Find("Anchor");
-        if (anchor != null)
-        {
-            iTween.RotateTo(anchor.gameObject, new Vector3(0, 360 + landingState * 60, 0), 1f);
-        }
+        iTween.RotateTo(anchor.gameObject, new Vector3(0, 360 + landingState * 60, 0), 1f);
         AudioManager.GetSharedInstance().PlayAudioSource("SpinStop");
     }
 }
