@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -119,22 +118,11 @@ namespace JumpWarriorHost
             button.onClick.Invoke();
         }
 
-        // Windows that only a scene's button would open.
-        static readonly string[] Callable = { "InstantDungeonSelectUIController.SetOnOffInstantDungeonUI" };
-
+        // The window that only a scene's button would open.
         static void Call(string target, string[] args, TextWriter output)
         {
-            if (!Callable.Contains(target)) { output.WriteLine("not callable: " + target); return; }
-            int dot = target.LastIndexOf('.');
-            string typeName = target.Substring(0, dot), methodName = target.Substring(dot + 1);
-            var component = Engine.FindAll<MonoBehaviour>().Where(m => m.GetType().Name == typeName)
-                .OrderByDescending(m => m.gameObject.activeInHierarchy).FirstOrDefault();
-            if (component == null) { output.WriteLine("no component " + typeName); return; }
-            var method = component.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
-                .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == args.Length);
-            if (method == null) { output.WriteLine("no method " + target + " with " + args.Length + " arguments"); return; }
-            var values = method.GetParameters().Select((p, i) => Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
-            method.Invoke(component, values);
+            if (target != "InstantDungeonSelectUIController.SetOnOffInstantDungeonUI") { output.WriteLine("not callable: " + target); return; }
+            Engine.FindAll<InstantDungeonSelectUIController>().Single().SetOnOffInstantDungeonUI(bool.Parse(args[0]));
         }
     }
 }

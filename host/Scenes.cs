@@ -115,7 +115,8 @@ namespace JumpWarriorHost
 
         static void BuildGameScene()
         {
-            Root("GameManager", typeof(GameManager));
+            // The portal tile is set when the player lands on one: the scene leaves it empty.
+            Hidden(Root("GameManager", typeof(GameManager)).GetComponent<GameManager>(), "_bossPortalTile");
             Root("AndroidBackButtonManager", typeof(AndroidBackButtonManager));
             Root("Background", typeof(BackgroundManager), typeof(EnvironmentManager));
 

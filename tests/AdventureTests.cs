@@ -20,9 +20,21 @@ namespace JumpWarrior.Tests
             Assert.Equal(PlayerController.PlayerState.WaitInput, Player._playerState);
             Assert.Equal(0f, Player.transform.position.z, 1);
 
+            bool skipped = false;
             for (int i = 0; i < 20 && !GameDataManager.GetIsTutorialClear(); i++)
             {
                 game.WaitForInput();
+                if (GameManager._sharedIntance._tutorialPhase == GameManager.TutorialPhase.ThreeTimeFixedJumpPhase1 && !skipped)
+                {
+                    // A landing on the stone past the aimed one is a miss too: the step starts again.
+                    skipped = true;
+                    var aimed = Player._nextTargetTransform;
+                    game.JumpTo(aimed.position + new Vector3(0, 0, 10f));
+                    game.Run("wait 2");
+                    game.WaitForInput();
+                    Assert.Equal(GameManager.TutorialPhase.ThreeTimeFixedJumpPhase1, GameManager._sharedIntance._tutorialPhase);
+                    Assert.Same(aimed, Player._nextTargetTransform);
+                }
                 if (GameManager._sharedIntance._tutorialPhase == GameManager.TutorialPhase.NormalAttackEndPhase)
                 {
                     Assert.Contains("_tutorialUI/Text: Jump onto the monster to attack it!", game.Screen());

@@ -44,6 +44,8 @@ namespace JumpWarrior.Tests
             GameDataManager.SetQuestRequiredCount(0, 1);
             var portal = EnterThroughAPortal(game, 27);
             Assert.True(GameManager._sharedIntance._isBossStage);
+            // The stage stands off the corridor, whose stones (5 wide) lie within x -5..5.
+            Assert.All(Stage._floorList, f => Assert.True(Mathf.Abs(f.transform.position.x) > 10f));
             Assert.Contains("_bossStageLeftTurnText: 6", game.Screen());
             Assert.Contains("_monsterInfoUICtrl0/_nameText: Forest Minotaur", game.Screen());
             int maxHp = Stage._bossCtrl._maxHp;
@@ -109,16 +111,22 @@ namespace JumpWarrior.Tests
             string repo = hostDir;
             while (!File.Exists(Path.Combine(repo, "JumpWarrior.slnx"))) repo = Path.GetDirectoryName(repo);
             string prefs = Path.Combine(hostDir, "playerprefs.json");
-            File.WriteAllText(prefs, "{\"IsTutorialClear\":1,\"PlayerExp\":\"3200\",\"AttackPoint\":27,\"FirstPurchasePopupDate\":\"2099-01-01 00:00:00\"}");
-            try
+            string[] example = File.ReadAllLines(Path.Combine(repo, "host", "examples", "dungeon.txt"));
+            string Play(long exp, string[] input)
             {
+                File.WriteAllText(prefs, "{\"IsTutorialClear\":1,\"PlayerExp\":\"" + exp + "\",\"AttackPoint\":27,\"FirstPurchasePopupDate\":\"2099-01-01 00:00:00\"}");
                 var start = new ProcessStartInfo("faketime", "-f \"@2026-12-12 10:00:00\" dotnet JumpWarriorHost.dll")
                 { WorkingDirectory = hostDir, RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
                 using var host = Process.Start(start);
-                host.StandardInput.Write(File.ReadAllText(Path.Combine(repo, "host", "examples", "dungeon.txt")));
+                host.StandardInput.Write(string.Join("\n", input) + "\n");
                 host.StandardInput.Close();
                 string output = host.StandardOutput.ReadToEnd();
                 host.WaitForExit();
+                return output;
+            }
+            try
+            {
+                string output = Play(3200, example);
 
                 Assert.Contains("_nameText: Lava Minotaur", output);
                 Assert.Contains("EarnedChestUI(Clone)/_earnedChestText: Epic Chest", output);
@@ -130,6 +138,12 @@ namespace JumpWarrior.Tests
                 Assert.Contains("\"RiverOfFlame_Clear\":1", saved);
                 Assert.Contains("\"RiverOfFlame_Death_Fall\":1", saved);
                 Assert.Contains("\"SelectedMode\":1", saved);
+
+                // Closer to level 11, the boss kill levels up: the level-up window's reward does not re-arm the dead player.
+                output = Play(3600, example.Take(Array.IndexOf(example, "screen")).Concat(new[] { "screen", "click _getRewardButton", "wait 0.5", "press", "wait 1", "release", "wait 5", "screen", "quit" }).ToArray());
+                Assert.Contains("LevelUpUI/_levelText: 11", output);
+                Assert.DoesNotContain("_adButton", output.Split("> screen").Last());
+                Assert.DoesNotContain("RiverOfFlame_Death_Fall", File.ReadAllText(prefs));
             }
             finally { File.Delete(prefs); }
         }

@@ -224,14 +224,13 @@ namespace JumpWarrior.Tests
         }
 
         [Fact]
-        public void ModeButtonsFollowTheLevelAndTheWeekday()
+        public void TimeTrialWaitsForLevelFiveAndGameCenterAsksToSignIn()
         {
             using var game = new GameSession().StartAtMenu(exp: 300);
             game.Run("click _timeTrialModeButton");
             Assert.Contains("PopupUI/_scriptText: The time trial opens at level 5.", game.Screen());
             game.Run("click _okButton", "click _gameCenterButton");
             Assert.Contains("PopupUI/_scriptText: Sign in to Google Play Games", game.Screen());
-            game.Run("click _okButton", "click _instantDungeonModeButton");
         }
 
         [Fact]

@@ -16,8 +16,11 @@ namespace JumpWarrior.Tests
 
             string log = game.Log.ToString();
             string shareKey = System.Text.RegularExpressions.Regex.Match(log, "\"share_key\":\"([A-Z0-9]+)\"").Groups[1].Value;
+            Assert.NotEmpty(shareKey);
             Assert.Contains("\n" + shareKey + "\n", log.Replace("\r", ""));
             Assert.Contains("<Armor>", log);
+            foreach (string answer in new[] { "Purchase", "AddTimeattackRank", "GetTimeattackRank", "GetMail", "AcceptMail" })
+                Assert.Contains("( " + answer + " code=0 ) received!", log);
         }
     }
 }

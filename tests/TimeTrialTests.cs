@@ -38,14 +38,15 @@ namespace JumpWarrior.Tests
             Assert.Contains("_timeTrialGemCountText" + gem + ": x" + GameManager._sharedIntance._timeTrialGemCount[gem], game.Screen());
             Assert.Contains("_timeTrialDistanceText: " + Player.transform.position.z.ToString("F2") + "m", game.Screen());
 
-            // A kill that finishes after the time is up gives nothing.
+            // A fight still on when the time is up ends there: no more blows, nothing counted.
             var monster = game.NextTile()._monsterObj.GetComponent<MonsterController>();
             game.JumpTo(monster.transform.position + new Vector3(2.4f, 0, 0));
             GameManager._sharedIntance._timeTrialRemainTime = 0f;
-            int gold = GameManager._sharedIntance._goldCount;
+            int hp = Player._playerHp, monsterHp = monster._hp;
             game.Run("wait 4");
-            Assert.Equal(0, monster._hp);
-            Assert.Equal(gold, GameManager._sharedIntance._goldCount);
+            Assert.Equal(monsterHp, monster._hp);
+            Assert.Equal(hp, Player._playerHp);
+            Assert.Equal(0, GameDataManager.GetAchievementCount(GameDataManager.AchievementID.SuccessNormalAttack));
         }
 
         [Fact]

@@ -118,7 +118,7 @@ namespace UnityEngine.Purchasing
 namespace UnityEngine.Purchasing.Security
 {
     public class IAPSecurityException : Exception { public IAPSecurityException(string m) : base(m) { } }
-    public interface IPurchaseReceipt { string productID { get; } }
+    public interface IPurchaseReceipt { }
     public class CrossPlatformValidator
     {
         public CrossPlatformValidator(byte[] googlePublicKey, byte[] appleRootCert, string appBundleId) { }

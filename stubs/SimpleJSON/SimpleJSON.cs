@@ -1,5 +1,5 @@
 // Small working replacement of the SimpleJSON parser, handing the parsing on to System.Text.Json:
-// JSON.Parse, string and index lookup (a missing key gives null), AsInt/AsFloat/AsString/Value and ToString as JSON text.
+// JSON.Parse, key lookup (a missing key gives null), AsInt/AsFloat/AsString/Value and ToString as JSON text.
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
 
@@ -13,8 +13,6 @@ namespace SimpleJSON
         static JSONNode Wrap(JsonNode n) => n == null ? null : new JSONNode(n);
 
         public JSONNode this[string key] => _node is JsonObject o && o.TryGetPropertyValue(key, out var v) && v != null ? new JSONNode(v) : null;
-        public JSONNode this[int index] => _node is JsonArray a && index >= 0 && index < a.Count ? Wrap(a[index]) : null;
-        public int Count => _node is JsonArray a ? a.Count : _node is JsonObject o ? o.Count : 0;
         public IEnumerable<JSONNode> Children
         {
             get

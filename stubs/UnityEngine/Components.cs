@@ -1,5 +1,5 @@
 // Stand-in for Unity's camera, rendering, audio, animation and particle components and assets.
-// Nothing is drawn or heard: each keeps its state (playing, volume, mute, current animation) for the code to read.
+// Nothing is drawn or heard: each keeps its state (playing, volume, mute) for the code to read.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -44,13 +44,11 @@ namespace UnityEngine
     public class Material : Object
     {
         public Texture mainTexture;
-        public Color color = Color.white;
     }
     public class Mesh : Object { }
     public class TextAsset : Object
     {
         public string text;
-        public byte[] bytes;
     }
 
     public class Renderer : Component
@@ -64,7 +62,6 @@ namespace UnityEngine
     public class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh; }
     public class SpriteRenderer : Renderer
     {
-        public Sprite sprite;
         public Color color = Color.white;
     }
     public class TrailRenderer : Renderer { }
@@ -77,10 +74,9 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         public bool isPlaying { get; private set; }
-        public int emittedCount { get; private set; }
         public void Play() { isPlaying = true; }
         public void Stop() { isPlaying = false; }
-        public void Emit(int count) { emittedCount += count; }
+        public void Emit(int count) { }
     }
     public class ParticleSystemRenderer : Renderer { public float lengthScale = 2f; }
 
@@ -106,15 +102,13 @@ namespace UnityEngine
 
     public class AnimationState
     {
-        public string name;
         public float time, speed = 1f, normalizedTime;
     }
     public class Animation : Behaviour
     {
         readonly Dictionary<string, AnimationState> _states = new Dictionary<string, AnimationState>();
-        public string playing { get; private set; }
-        public AnimationState this[string name] => _states.TryGetValue(name, out var s) ? s : _states[name] = new AnimationState { name = name };
-        public bool Play(string name) { playing = name; _ = this[name]; return true; }
+        public AnimationState this[string name] => _states.TryGetValue(name, out var s) ? s : _states[name] = new AnimationState();
+        public bool Play(string name) { _ = this[name]; return true; }
         public void CrossFade(string name) { Play(name); }
         public void CrossFade(string name, float fade) { Play(name); }
     }

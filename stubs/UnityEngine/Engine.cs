@@ -262,7 +262,7 @@ namespace UnityEngine
 
         static GameObject CloneObject(GameObject src, Transform parent, Dictionary<Object, Object> map)
         {
-            var go = new GameObject(src.name, false) { tag = src.tag, layer = src.layer, _placeholder = src._placeholder, _activeSelf = src._activeSelf };
+            var go = new GameObject(src.name, false) { tag = src.tag, _placeholder = src._placeholder, _activeSelf = src._activeSelf };
             map[src] = go;
             map[src.transform] = go.transform;
             if (parent != null) go.transform.SetParent(parent, false);

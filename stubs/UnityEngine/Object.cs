@@ -60,7 +60,6 @@ namespace UnityEngine
         // Scene and prefab content that Unity would deserialize: missing children and components are made on demand.
         internal bool _placeholder;
         public string tag = "Untagged";
-        public int layer;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
@@ -195,7 +194,6 @@ namespace UnityEngine
             get => _parent == null ? localRotation : _parent.rotation * localRotation;
             set => localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value;
         }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale);
         public Vector3 forward => rotation * Vector3.forward;
         public Vector3 right => rotation * Vector3.right;
@@ -209,8 +207,6 @@ namespace UnityEngine
             return new Vector3(s.x == 0 ? 0 : l.x / s.x, s.y == 0 ? 0 : l.y / s.y, s.z == 0 ? 0 : l.z / s.z);
         }
         public void Rotate(float x, float y, float z) { localRotation = localRotation * Quaternion.Euler(x, y, z); }
-        public void Rotate(Vector3 e) { Rotate(e.x, e.y, e.z); }
-        public void LookAt(Transform t) { LookAt(t.position); }
         public void LookAt(Vector3 p) { if ((p - position).sqrMagnitude > 1e-10f) rotation = Quaternion.LookRotation(p - position); }
     }
 
@@ -235,8 +231,6 @@ namespace UnityEngine
             return Engine.StartCoroutine(this, routine, methodName);
         }
         public void StopCoroutine(string methodName) { foreach (var c in _coroutines) if (c._name == methodName) c._done = true; }
-        public void StopCoroutine(System.Collections.IEnumerator routine) { foreach (var c in _coroutines) if (c._root == routine) c._done = true; }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine._done = true; }
         public void StopAllCoroutines() { foreach (var c in _coroutines) c._done = true; }
     }
 

@@ -30,7 +30,7 @@ namespace UnityEngine
             switch (Path.GetExtension(file).ToLowerInvariant())
             {
                 case ".xml": case ".txt": case ".json": case ".bytes":
-                    asset = new TextAsset { text = File.ReadAllText(file), bytes = File.ReadAllBytes(file) }; break;
+                    asset = new TextAsset { text = File.ReadAllText(file) }; break;
                 case ".wav": case ".mp3": case ".ogg":
                     asset = new AudioClip { length = 1f }; break;
                 case ".png": case ".jpg":
@@ -106,31 +106,27 @@ namespace UnityEngine
         readonly List<KeyValuePair<string, string>> _fields = new List<KeyValuePair<string, string>>();
         public Dictionary<string, string> headers => new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } };
         public void AddField(string name, string value) { _fields.Add(new KeyValuePair<string, string>(name, value)); }
-        public void AddField(string name, int value) { AddField(name, value.ToString()); }
         public byte[] data => Encoding.UTF8.GetBytes(string.Join("&", _fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value))));
     }
 
     /// <summary>Performs its HTTP request when it is created; it is done by the next frame.</summary>
-    public class WWW : IDisposable
+    public class WWW
     {
         static readonly HttpClient _client = new HttpClient { Timeout = TimeSpan.FromSeconds(5) };
-        public string url { get; }
         readonly int _frame = Engine.FrameCount;
         string _text = "", _error;
         byte[] _bytes = new byte[0];
         public bool isDone => Engine.FrameCount > _frame;
         public string text => isDone ? _text : "";
-        public byte[] bytes => isDone ? _bytes : new byte[0];
         public string error => isDone ? _error : null;
         public float progress => isDone ? 1 : 0;
-        public int size => bytes.Length;
+        public int size => isDone ? _bytes.Length : 0;
         public Dictionary<string, string> responseHeaders { get; } = new Dictionary<string, string>();
 
         public WWW(string url) : this(url, null, null) { }
         public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            this.url = url;
             try
             {
                 var req = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
@@ -149,7 +145,6 @@ namespace UnityEngine
             }
             catch (Exception e) { _error = e.InnerException?.Message ?? e.Message; }
         }
-        public void Dispose() { }
     }
 
     public static class GUI

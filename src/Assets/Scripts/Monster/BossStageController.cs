@@ -12,8 +12,8 @@ public class BossStageController : MonoBehaviour
     public bool _isSafeLanding;
     public bool _isDisplayUI;
 
-    //보스 스테이지 위치와 발판 배치
-    public Vector3 _stagePosition = new Vector3(0f, -12f, 330f);
+    //보스 스테이지 위치 (코스 옆, 코스의 발판이 놓일 수 없는 곳)와 발판 배치
+    public Vector3 _stagePosition = new Vector3(100f, -12f, 330f);
     public float _floorSpacing = 9f;
     public float _safeDistance = 11f;
     public int _maxTurn = 6;

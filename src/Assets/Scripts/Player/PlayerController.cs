@@ -80,6 +80,8 @@ public class PlayerController : MonoBehaviour
     private bool _isRunStarted;
     private bool _isTimeTrialEnd;
     private int _bossAttackCombo;
+    private Transform _aimTargetTransform;
+    private int _aimFromTileIndex;
 
     void Awake()
     {
@@ -123,7 +125,15 @@ public class PlayerController : MonoBehaviour
 
     public void SetWaitInput(bool isDelay)
     {
+        //죽은 캐릭터는 다시 입력을 받지 않음 (부활은 상태를 먼저 되돌림)
+        if (_playerState == PlayerState.Death)
+        {
+            return;
+        }
+
         _playerState = PlayerState.WaitInput;
+        _aimTargetTransform = _nextTargetTransform;
+        _aimFromTileIndex = _currTileIndex;
         _isCharging = false;
         _rigidbody.velocity = Vector3.zero;
         _rigidbody.isKinematic = true;
@@ -239,7 +249,7 @@ public class PlayerController : MonoBehaviour
         }
 
         //타임트라이얼 시간 종료
-        if (GameManager._sharedIntance != null && GameManager._sharedIntance._gameMode == GameManager.GameMode.TimeTrial && !_isTimeTrialEnd &&
+        if (GameManager._sharedIntance._gameMode == GameManager.GameMode.TimeTrial && !_isTimeTrialEnd &&
             PlayUIController._sharedInstance.gameObject.activeSelf && GameManager._sharedIntance._timeTrialRemainTime <= 0f)
         {
             EndTimeTrial();
@@ -408,12 +418,6 @@ public class PlayerController : MonoBehaviour
     // 몬스터 처치 보상 (골드, 경험치, 퀘스트, 타임트라이얼 시간과 보석), 레벨업이면 true
     private bool KillReward(MonsterController monsterCtrl, bool isFatality)
     {
-        //타임트라이얼 종료 후의 처치는 보상 없음
-        if (_isTimeTrialEnd)
-        {
-            return false;
-        }
-
         QuestUIController questUICtrl = GameUIController._sharedInstance._questUICtrl;
         questUICtrl.ProcessQuestClear(GameManager.QuestType.KillTheMonsterInThisGame, 1);
         questUICtrl.ProcessQuestClear(GameManager.QuestType.ContinuesKill, 1);
@@ -931,6 +935,8 @@ public class PlayerController : MonoBehaviour
         _isTimeTrialEnd = true;
         _playerState = PlayerState.Death;
         _isCharging = false;
+        //진행 중이던 전투도 여기서 끝남
+        StopAllCoroutines();
         //기록은 마지막으로 착지한 위치까지
         _rigidbody.isKinematic = true;
         transform.position = _revivePos;
@@ -942,6 +948,15 @@ public class PlayerController : MonoBehaviour
     public void ClearTutorial(bool isEmptyTile, bool isFatality)
     {
         Land();
+
+        //겨눈 발판이 아닌 곳에 착지하면 떨어진 것과 같이 그 단계를 다시 시도
+        if (_nextTargetTransform != _aimTargetTransform)
+        {
+            _currTileIndex = _aimFromTileIndex;
+            PlayUIController._sharedInstance.SetProgressUI();
+            SetTutorialDieState();
+            return;
+        }
 
         if (isEmptyTile)
         {

@@ -168,10 +168,10 @@ public class TargetTileController : MonoBehaviour
 
     void Update()
     {
-        //지나간 타일은 목록에서 빼고 제거 (점프, 사망, 보스 스테이지 중에는 남김)
+        //지나간 타일은 목록에서 빼고 제거 (점프, 사망, 보스 스테이지와 그 입장 중에는 남김)
         PlayerController.PlayerState state = PlayerController._sharedInstance._playerState;
-        if (_player != null && transform.position.z < _player.position.z - _removeDistance && !GameManager._sharedIntance._isBossStage &&
-            state != PlayerController.PlayerState.Jumping && state != PlayerController.PlayerState.Death)
+        if (transform.position.z < _player.position.z - _removeDistance && !GameManager._sharedIntance._isBossStage && state != PlayerController.PlayerState.Jumping &&
+            state != PlayerController.PlayerState.Death && state != PlayerController.PlayerState.EntranceBossStage)
         {
             List<Transform> tileList = GameManager._sharedIntance.GetTileTransform();
             tileList.Remove(transform);
