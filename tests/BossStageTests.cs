@@ -111,13 +111,14 @@ namespace JumpWarrior.Tests
             string repo = hostDir;
             while (!File.Exists(Path.Combine(repo, "JumpWarrior.slnx"))) repo = Path.GetDirectoryName(repo);
             string prefs = Path.Combine(hostDir, "playerprefs.json");
-            string[] example = File.ReadAllLines(Path.Combine(repo, "host", "examples", "dungeon.txt"));
+            string examplePath = Path.Combine(repo, "host", "examples", "dungeon.txt");
+            string[] example = File.ReadAllLines(examplePath);
+            Process OnASaturday(string program) => Process.Start(new ProcessStartInfo("faketime", "-f \"@2026-12-12 10:00:00\" dotnet " + program)
+                { WorkingDirectory = hostDir, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false });
             string Play(long exp, string[] input)
             {
                 File.WriteAllText(prefs, "{\"IsTutorialClear\":1,\"PlayerExp\":\"" + exp + "\",\"AttackPoint\":27,\"FirstPurchasePopupDate\":\"2099-01-01 00:00:00\"}");
-                var start = new ProcessStartInfo("faketime", "-f \"@2026-12-12 10:00:00\" dotnet JumpWarriorHost.dll")
-                { WorkingDirectory = hostDir, RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
-                using var host = Process.Start(start);
+                using var host = OnASaturday("JumpWarriorHost.dll");
                 host.StandardInput.Write(string.Join("\n", input) + "\n");
                 host.StandardInput.Close();
                 string output = host.StandardOutput.ReadToEnd();
@@ -146,6 +147,46 @@ namespace JumpWarrior.Tests
                 Assert.DoesNotContain("RiverOfFlame_Death_Fall", File.ReadAllText(prefs));
             }
             finally { File.Delete(prefs); }
+
+            // The revive on the boss stage needs a video made ready: this assembly's Main plays it in-process, on a Saturday too.
+            using var revive = OnASaturday("JumpWarrior.Tests.dll \"" + examplePath + "\"");
+            revive.StandardOutput.ReadToEnd();
+            string error = revive.StandardError.ReadToEnd();
+            revive.WaitForExit();
+            Assert.True(revive.ExitCode == 0, error);
+        }
+
+        // The dungeon example up to the boss stage; then a fall from the entrance and one from a floor, each revived
+        // with a video: the player is back where it stood, waiting, with the same turn, and the next jump lands on a floor.
+        public static void Main(string[] args)
+        {
+            using var game = new GameSession();
+            GameDataManager.SetGameData(GameDataManager.GameDataID.AttackPoint, 27);
+            game.StartAtMenu(3200);
+            foreach (string line in File.ReadLines(args[0]).Skip(1))
+            {
+                game.Run(line);
+                if (GameManager._sharedIntance._isBossStage && Player._playerState == PlayerController.PlayerState.WaitInput) break;
+            }
+            for (int fall = 0; fall < 2; fall++)
+            {
+                game.WaitForInput();
+                Vector3 stood = Player.transform.position, toBoss = Stage._bossCtrl.transform.position - stood;
+                int turn = Stage._bossStageTurn;
+                toBoss.y = 0;
+                game.JumpTo(new[] { 75f, -75f }.Select(a => stood + Quaternion.Euler(0, a, 0) * toBoss.normalized * 14f)
+                    .First(spot => Stage._floorList.All(f => Flat(f.transform.position, spot) > 4f)));
+                game.Run("wait 3");
+                UnityEngine.Advertisements.Advertisement.MakeReadyForTest();
+                game.Run("click _adButton");
+                game.WaitForInput();
+                Assert.Equal(stood, Player.transform.position);
+                Assert.Equal(turn, Stage._bossStageTurn);
+                JumpToFloor(game, true);
+                Assert.Equal(PlayerController.PlayerState.WaitBossAttackState, Player._playerState);
+                Assert.Equal(turn + 1, Stage._bossStageTurn);
+                game.Run("wait 4");
+            }
         }
     }
 }

@@ -672,6 +672,7 @@ public class PlayerController : MonoBehaviour
         _playerState = PlayerState.EntranceBossStage;
         _rigidbody.isKinematic = true;
         transform.position = new Vector3(entrancePos.x, entrancePos.y - 1f, entrancePos.z);
+        _revivePos = transform.position;
 
         GameManager._sharedIntance._isBossStage = true;
         _bossAttackCombo = 0;
@@ -712,6 +713,7 @@ public class PlayerController : MonoBehaviour
     {
         Land();
         _playerState = PlayerState.WaitBossAttackState;
+        _revivePos = transform.position;
         LookAtTarget();
     }
 
