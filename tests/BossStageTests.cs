@@ -158,7 +158,7 @@ namespace JumpWarrior.Tests
 
         // The dungeon example up to the boss stage; then a fall from the entrance and one from a floor, each revived
         // with a video: the player is back where it stood, waiting, with the same turn, and the next jump lands on a floor.
-        public static void Main(string[] args)
+        static void Main(string[] args)
         {
             using var game = new GameSession();
             GameDataManager.SetGameData(GameDataManager.GameDataID.AttackPoint, 27);
