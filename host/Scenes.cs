@@ -110,7 +110,7 @@ namespace JumpWarriorHost
 
         static void BuildTestWeb()
         {
-            Root("TestWeb", typeof(test));
+            Root("TestWeb", typeof(TestWeb));
         }
 
         static void BuildGameScene()

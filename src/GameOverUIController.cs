@@ -148,7 +148,7 @@ public class GameOverUIController : MonoBehaviour
                 bool isNew = false;
                 for (int i = 0; i < 4; i++)
                 {
-                    for (int j = 0; j < Constants._equipmentCount[0]; j++)
+                    for (int j = 0; j < Constants._equipmentCount[i]; j++)
                     {
                         if (GameDataManager.GetIsNewEquipment((PlayerCostumeController.EquipmentType)i, j))
                         {

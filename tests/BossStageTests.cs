@@ -58,6 +58,8 @@ namespace JumpWarrior.Tests
             Assert.True(Stage._bossCtrl._hp < maxHp);
             Assert.Contains("_bossStageLeftTurnText: 5", game.Screen());
 
+            // The boss's experience brings a level-up.
+            GameDataManager.SetGameData(GameDataManager.GameDataID.PlayerExp, Constants._requiredExp[Player._paramCtrl._characterLevel] - 1);
             for (int i = 0; i < 5 && !Stage._isStageEnd; i++)
             {
                 JumpToFloor(game, true);
@@ -72,6 +74,9 @@ namespace JumpWarrior.Tests
             Stage.PlayBossStageAction();
             game.Run("wait 4");
             Assert.Equal(turn, Stage._bossStageTurn);
+            // Back at the portal, the run waits for the level-up window.
+            Assert.True(PlayUIController._sharedInstance._levelUpUICtrl.gameObject.activeInHierarchy);
+            Assert.NotEqual(PlayerController.PlayerState.WaitInput, Player._playerState);
             game.WaitForInput();
             Assert.False(GameManager._sharedIntance._isBossStage);
             // The run goes on from the portal, still there.

@@ -48,6 +48,12 @@ namespace JumpWarrior.Tests
             Assert.Equal(levels + 2, LevelSum());
             game.Run("click OKButton", "wait 3", "click ChestSelectButton3");
             Assert.Contains("button Canvas/MarketUI/_buyLargeChestButton (disabled)", game.Screen());
+
+            // The fourth free chest waits an hour, the step between six minutes and six hours.
+            GameDataManager.SetGameData(GameDataManager.GameDataID.FreeChestGetCount, 3);
+            GameDataManager.SetGameData(GameDataManager.GameDataID.FreeChestRechargeTime, "0");
+            game.Start().Run("wait 2", "click MenuTabButton1", "wait 1", "click _openButton");
+            Assert.Contains("ChestSelectButton3/Text: 00:59:5", game.Screen());
         }
 
         [Fact]
@@ -120,6 +126,12 @@ namespace JumpWarrior.Tests
             Assert.False(costume._weaponRenderer[0].enabled);
             Assert.Contains("_equipButtonText: EQUIPPED", game.Screen());
 
+            // A helm shows on the helm model with its own texture; the weapon model keeps its own.
+            var blacksmith = BlacksmithUIController._sharedInstance;
+            game.Run("click EquipmentTab1", "click ArmoryItem2");
+            Assert.Equal("HelmTexture2", blacksmith._focusedHelmObj.GetComponent<Renderer>().sharedMaterial.mainTexture.name);
+            Assert.Equal("WeaponTexture1_0", blacksmith._focusedWeaponObj.GetComponent<Renderer>().sharedMaterial.mainTexture.name);
+
             game.Run("click EquipmentTab4");
             Assert.Contains("_braceletUICtrl/_gemUI3/StatText0: - Attack +2%", game.Screen());
         }
@@ -160,6 +172,11 @@ namespace JumpWarrior.Tests
             Assert.True(AudioManager.GetSharedInstance().IsBgmMute());
             Assert.True(AudioManager.GetSharedInstance().IsSfxMute());
             Assert.Equal(0f, AudioListener.volume);
+            // An interstitial shown and closed leaves the effects muted.
+            GoogleMobileAds.Api.InterstitialAd.MakeReadyForTest();
+            AdMobManager.GetSharedInstance().SetOnInterstitialAd();
+            game.Run("wait 0.2");
+            Assert.Equal(0f, AudioListener.volume);
             Assert.False(GameDataManager.GetIsPushNotificationOn());
             Assert.Contains("OpenURL: https://fanpage.example/game", game.Log.ToString());
 
@@ -188,6 +205,8 @@ namespace JumpWarrior.Tests
             game.Run("click _okButton");
             GameDataManager.SetQuestType(1, GameManager.QuestType.Clear);
             game.Run("click _questButton");
+            // The frog hunt keeps its monster after the goblin quest came into another slot.
+            Assert.Contains("QuestSlot0/QuestProgressUI/QuestTitle: Hunt Frog", game.Screen());
             Assert.Contains("QuestSlot1/WaitQuestUI/NextStartTimeText: 02:00:00", game.Screen());
             Assert.Equal(GameManager.QuestType.None, GameDataManager.GetQuestType(1));
         }

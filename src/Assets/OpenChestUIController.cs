@@ -684,6 +684,8 @@ public class OpenChestUIController : MonoBehaviour
 						_nextStatText[statIndex].text += "%";
 						break;
 					}
+
+					statIndex++;
 				}
 			}
 		}

@@ -184,6 +184,7 @@ public class QuestUIController : MonoBehaviour
 				{
 					SetQuest(i, questTitleText, questScriptText);
 
+					slotLockedUI.gameObject.SetActive(false);
 					questProgressUI.gameObject.SetActive(true);
 					waitQuestUI.gameObject.SetActive(false);
 
@@ -255,7 +256,7 @@ public class QuestUIController : MonoBehaviour
 					{
 						case GameManager.QuestType.KillTheParticularMonsterInThisGame:
 						case GameManager.QuestType.KillTheParticularMonster:
-							MonsterController.MonsterType monsterType = GameDataManager.GetQuestMonsterType();
+							MonsterController.MonsterType monsterType = GameDataManager.GetQuestMonsterType(currentQuestType);
 							string titleStr = LocalizationManager.GetSharedInstance().GetLocalizedString("QUEST_TITLE_" + ((int)currentQuestType - 2));
 							string monsterNameStr = LocalizationManager.GetSharedInstance().GetLocalizedString(Constants._monsterTypeKey[(int)monsterType]);
 							titleStr = titleStr.Replace("*Monster_name", monsterNameStr);
@@ -361,7 +362,7 @@ public class QuestUIController : MonoBehaviour
 			case GameManager.QuestType.KillTheParticularMonster:
 			case GameManager.QuestType.KillTheParticularMonsterInThisGame:
 				MonsterController.MonsterType monsterType = isTutorialQuest ? tutorialMonsterType : (MonsterController.MonsterType)Random.Range(0, 3);
-				GameDataManager.SetQuestMonsterType(monsterType);
+				GameDataManager.SetQuestMonsterType(random, monsterType);
 				GameDataManager.SetQuestClearCount(index, 0);
 				if (random == GameManager.QuestType.KillTheParticularMonster) {
 					GameDataManager.SetQuestRequiredCount(index, isTutorialQuest ? tutorialCount : Random.Range(15, 31));

@@ -1,4 +1,5 @@
-// Stand-in for the Google Mobile Ads SDK (AdMob interstitials): an interstitial never loads.
+// Stand-in for the Google Mobile Ads SDK (AdMob interstitials): an interstitial never loads unless a test's own call
+// makes one ready; shown, that one opens and closes.
 using System;
 
 namespace GoogleMobileAds { }
@@ -14,11 +15,19 @@ namespace GoogleMobileAds.Api
     {
         public event EventHandler<EventArgs> OnAdLoaded, OnAdOpening, OnAdClosed, OnAdLeavingApplication;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+        static bool _ready;
         readonly string _unitId;
+        /// <summary>For tests only: makes one interstitial ready.</summary>
+        public static void MakeReadyForTest() { _ready = true; }
         public InterstitialAd(string adUnitId) { _unitId = adUnitId; }
         public void LoadAd(AdRequest request) { UnityEngine.Debug.Log("AdMob: no interstitial for " + _unitId); }
-        public bool IsLoaded() => false;
-        public void Show() { }
+        public bool IsLoaded() => _ready;
+        public void Show()
+        {
+            _ready = false;
+            OnAdOpening?.Invoke(this, EventArgs.Empty);
+            OnAdClosed?.Invoke(this, EventArgs.Empty);
+        }
         public void Destroy() { }
     }
 }

@@ -669,7 +669,7 @@ public class GameUIController : MonoBehaviour
 		bool isNew = false;
 		for(int i = 0; i < 4; i++)
 		{
-			for(int j = 0; j < Constants._equipmentCount[0]; j++)
+			for(int j = 0; j < Constants._equipmentCount[i]; j++)
 			{
 				if(GameDataManager.GetIsNewEquipment((PlayerCostumeController.EquipmentType)i, j) == true)
 				{

@@ -107,6 +107,7 @@ public class MarketUIController : MonoBehaviour
             case 2:
                 spanForFreeChestWaitingTime = System.TimeSpan.FromTicks((System.DateTime.Now.AddMinutes(6)).Ticks);
                 break;
+            case 3:
             case 4:
                 spanForFreeChestWaitingTime = System.TimeSpan.FromTicks((System.DateTime.Now.AddHours(1)).Ticks);
                 break;

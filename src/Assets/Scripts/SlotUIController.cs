@@ -33,7 +33,7 @@ public class SlotUIController : MonoBehaviour
         }
         for (int i = 0; i < _slotItemImage.Length; i++)
         {
-            _slotItemImage[i].rectTransform.anchoredPosition = new Vector2(0f, (i * 100) - index * 100);
+            _slotItemImage[i].rectTransform.anchoredPosition = new Vector2(0f, (i * 100) - _startIndex * 100);
         }
     }
 

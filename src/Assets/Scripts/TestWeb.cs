@@ -4,7 +4,7 @@ using SimpleJSON;
 using WebProtocol;
 using UnityEngine;
 
-public class test : MonoBehaviour
+public class TestWeb : MonoBehaviour
 {
     public delegate void OnDownloadXMLCallback(string text);
         

@@ -109,7 +109,7 @@ public class GameDataManager
             case GameDataID.WaypointPos:
             case GameDataID.WaypointLevel:
                 {
-                    PlayerPrefs.SetInt(dataId.ToString(), PlayerPrefs.GetInt(dataId.ToString(), 0) + (int)value);
+                    PlayerPrefs.SetInt(dataId.ToString(), (int)GetGameData(dataId) + (int)value);
                     break;
                 }
             default:
@@ -404,14 +404,14 @@ public class GameDataManager
         return PlayerPrefs.GetInt(GameDataID.QuestRequiredCount.ToString() + questSlotIndex, 0);
     }
 
-    public static void SetQuestMonsterType(MonsterController.MonsterType monsterType)
+    public static void SetQuestMonsterType(GameManager.QuestType questType, MonsterController.MonsterType monsterType)
     {
-        PlayerPrefs.SetInt(GameDataID.QuestMonsterType.ToString(), (int)monsterType);
+        PlayerPrefs.SetInt(GameDataID.QuestMonsterType.ToString() + (int)questType, (int)monsterType);
     }
 
-    public static MonsterController.MonsterType GetQuestMonsterType()
+    public static MonsterController.MonsterType GetQuestMonsterType(GameManager.QuestType questType)
     {
-        return (MonsterController.MonsterType)PlayerPrefs.GetInt(GameDataID.QuestMonsterType.ToString(), 0);
+        return (MonsterController.MonsterType)PlayerPrefs.GetInt(GameDataID.QuestMonsterType.ToString() + (int)questType, PlayerPrefs.GetInt(GameDataID.QuestMonsterType.ToString(), 0));
     }
 
     public static void SetQuestShrineType(TargetTileController.ShrineType shrineType)

@@ -128,24 +128,24 @@ public class BlacksmithUIController : MonoBehaviour {
 
 			_focusedHelmObj.SetActive(true);
 			_focusedHelmObj.GetComponent<MeshFilter>().mesh = _playerCostumeCtrl._helmRenderer[Constants._helmRendererIndex[_focusedIndex[1]]].sharedMesh;
-			Resources.UnloadAsset(_focusedWeaponObj.GetComponent<Renderer>().sharedMaterial.mainTexture);
-			_focusedWeaponObj.GetComponent<Renderer>().sharedMaterial.mainTexture = Resources.Load("Texture/HelmTexture" + (_focusedIndex[1]))  as Texture2D;
+			Resources.UnloadAsset(_focusedHelmObj.GetComponent<Renderer>().sharedMaterial.mainTexture);
+			_focusedHelmObj.GetComponent<Renderer>().sharedMaterial.mainTexture = Resources.Load("Texture/HelmTexture" + (_focusedIndex[1]))  as Texture2D;
 			break;
 		case PlayerCostumeController.EquipmentType.UpperArmor :
 			_mainStatTypeText.GetComponent<TextLocalizationController>().SetLocalizedText(Constants._statStringKey[(int)PlayerParameterController.StatType.Hp]);
 
 			_focusedUpperArmorObj.SetActive(true);
 			_focusedUpperArmorObj.GetComponent<MeshFilter>().mesh = _playerCostumeCtrl._upperArmorRenderer[Constants._upperArmorRendererIndex[_focusedIndex[2]]].sharedMesh;
-			Resources.UnloadAsset(_focusedWeaponObj.GetComponent<Renderer>().sharedMaterial.mainTexture);
-			_focusedWeaponObj.GetComponent<Renderer>().sharedMaterial.mainTexture = Resources.Load("Texture/ArmorTexture" + (_focusedIndex[2]))  as Texture2D;
+			Resources.UnloadAsset(_focusedUpperArmorObj.GetComponent<Renderer>().sharedMaterial.mainTexture);
+			_focusedUpperArmorObj.GetComponent<Renderer>().sharedMaterial.mainTexture = Resources.Load("Texture/ArmorTexture" + (_focusedIndex[2]))  as Texture2D;
 			break;
 		case PlayerCostumeController.EquipmentType.LowerArmor :
 			_mainStatTypeText.GetComponent<TextLocalizationController>().SetLocalizedText(Constants._statStringKey[(int)PlayerParameterController.StatType.Hp]);
 
 			_focusedLowerArmorObj.SetActive(true);
 			_focusedLowerArmorObj.GetComponent<MeshFilter>().mesh = _playerCostumeCtrl._lowerArmorRenderer[Constants._lowerArmorRendererIndex[_focusedIndex[3]]].sharedMesh;
-			Resources.UnloadAsset(_focusedWeaponObj.GetComponent<Renderer>().sharedMaterial.mainTexture);
-			_focusedWeaponObj.GetComponent<Renderer>().sharedMaterial.mainTexture = Resources.Load("Texture/BootsTexture" + (_focusedIndex[3]))  as Texture2D;
+			Resources.UnloadAsset(_focusedLowerArmorObj.GetComponent<Renderer>().sharedMaterial.mainTexture);
+			_focusedLowerArmorObj.GetComponent<Renderer>().sharedMaterial.mainTexture = Resources.Load("Texture/BootsTexture" + (_focusedIndex[3]))  as Texture2D;
 			break;
 		}
 

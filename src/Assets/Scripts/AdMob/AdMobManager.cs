@@ -86,7 +86,7 @@ public class AdMobManager : MonoBehaviour
         yield return new WaitForSeconds(0.1f);
 
         AudioManager.GetSharedInstance().SetBgmVolume(isOn ? 1 : 0);
-        AudioManager.GetSharedInstance().SetSfxVolume(isOn ? 1 : 0);
+        AudioManager.GetSharedInstance().SetSfxVolume(isOn && !AudioManager.GetSharedInstance().IsSfxMute() ? 1 : 0);
     }
 
     IEnumerator DelayInterstitialLoad()

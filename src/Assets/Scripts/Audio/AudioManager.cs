@@ -45,6 +45,7 @@ public class AudioManager : MonoBehaviour
         go.GetComponent<AudioSource>().loop = isLoop;
         go.name = key;
         go.GetComponent<AudioSource>().spatialBlend = 0;
+        go.GetComponent<AudioSource>().volume = volume;
         go.transform.parent = transform;
         _audioSourceDictionary.Add(key, go.GetComponent<AudioSource>());
 
@@ -138,6 +139,7 @@ public class AudioManager : MonoBehaviour
         go.GetComponent<AudioSource>().clip = audioClip;
         go.GetComponent<AudioSource>().loop = isLoop;
         go.name = key;
+        go.GetComponent<AudioSource>().volume = volume;
         go.transform.parent = transform;
         go.transform.position = position;
         _audioSourceDictionary.Add(key, go.GetComponent<AudioSource>());
@@ -152,6 +154,7 @@ public class AudioManager : MonoBehaviour
         go.GetComponent<AudioSource>().clip = audioClip;
         go.GetComponent<AudioSource>().loop = isLoop;
         go.GetComponent<AudioSource>().dopplerLevel = 0;
+        go.GetComponent<AudioSource>().volume = volume;
         go.name = key;
         go.GetComponent<AudioSource>().minDistance = 5;
         go.GetComponent<AudioSource>().maxDistance = fadeOutDistance;

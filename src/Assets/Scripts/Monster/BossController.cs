@@ -194,6 +194,7 @@ public class BossController : MonoBehaviour {
 			GameUIController._sharedInstance._questUICtrl.ProcessQuestClear (GameManager.QuestType.KillMino, 1);
 			BossStageController._sharedInstance.BossStageClear ();
 
+			StopAllCoroutines ();
 			StartCoroutine (DieCoroutine ());
 		} else {
 			GetComponent<Animation>().CrossFade("death_01", 0.1f);

@@ -78,6 +78,7 @@ public class PlayerController : MonoBehaviour
     private float _baseYaw;
     private float _sweepStartTime;
     private bool _isRunStarted;
+    private bool _isAdBuffUIOn;
     private bool _isTimeTrialEnd;
     private int _bossAttackCombo;
     private Transform _aimTargetTransform;
@@ -161,6 +162,7 @@ public class PlayerController : MonoBehaviour
             SetPlayerStat();
             PlayUIController._sharedInstance.SetPlayerHp(_playerHp, _playerHp);
             PlayUIController._sharedInstance.SetOnOffAdBuffUI(true);
+            _isAdBuffUIOn = true;
             if (_paramCtrl._characterLevel < 5)
             {
                 PlayUIController._sharedInstance.SetOnOffNewbeeBuffIcon(true);
@@ -199,9 +201,14 @@ public class PlayerController : MonoBehaviour
         AudioManager.GetSharedInstance().PlayAudioSource("Jump");
         GameDataManager.AddAchievementCount(GameDataManager.AchievementID.Jump, 1);
         GameUIController._sharedInstance._questProgressUICtrl.QuestProgressUIOff();
-        if (_isRunStarted)
+        //광고 버프 창은 첫 점프에 닫힘 (광고를 본 경우 이미 닫혀 있음)
+        if (_isAdBuffUIOn)
         {
-            PlayUIController._sharedInstance.SetOnOffAdBuffUI(false);
+            _isAdBuffUIOn = false;
+            if (!_isXpBonus)
+            {
+                PlayUIController._sharedInstance.SetOnOffAdBuffUI(false);
+            }
         }
     }
 
@@ -421,9 +428,12 @@ public class PlayerController : MonoBehaviour
         QuestUIController questUICtrl = GameUIController._sharedInstance._questUICtrl;
         questUICtrl.ProcessQuestClear(GameManager.QuestType.KillTheMonsterInThisGame, 1);
         questUICtrl.ProcessQuestClear(GameManager.QuestType.ContinuesKill, 1);
-        if (GameDataManager.GetQuestMonsterType() == monsterCtrl._monsterType)
+        if (GameDataManager.GetQuestMonsterType(GameManager.QuestType.KillTheParticularMonster) == monsterCtrl._monsterType)
         {
             questUICtrl.ProcessQuestClear(GameManager.QuestType.KillTheParticularMonster, 1);
+        }
+        if (GameDataManager.GetQuestMonsterType(GameManager.QuestType.KillTheParticularMonsterInThisGame) == monsterCtrl._monsterType)
+        {
             questUICtrl.ProcessQuestClear(GameManager.QuestType.KillTheParticularMonsterInThisGame, 1);
         }
 
@@ -799,6 +809,7 @@ public class PlayerController : MonoBehaviour
     private IEnumerator EndBossStageCoroutine(bool isClear)
     {
         bool isDungeon = GameManager._sharedIntance._gameMode == GameManager.GameMode.InstantDungeon;
+        bool isLevelUp = false;
 
         if (isClear)
         {
@@ -808,7 +819,7 @@ public class PlayerController : MonoBehaviour
             PlayUIController._sharedInstance.PlayGetChestUI(rewardChest);
 
             BossController bossCtrl = BossStageController._sharedInstance._bossCtrl;
-            _paramCtrl.AddExp(bossCtrl._bossLevel * 50, bossCtrl._bossLevel);
+            isLevelUp = _paramCtrl.AddExp(bossCtrl._bossLevel * 50, bossCtrl._bossLevel);
             PlayUIController._sharedInstance.SetPlayerExp();
         }
 
@@ -835,7 +846,8 @@ public class PlayerController : MonoBehaviour
         GameUIController._sharedInstance.ScreenFadeInOut(true);
 
         _playerState = PlayerState.Landing;
-        Resume(false);
+        //레벨업 창이 아직 열려 있으면 보상을 받을 때 이어서 진행
+        Resume(isLevelUp && PlayUIController._sharedInstance._levelUpUICtrl.gameObject.activeSelf);
     }
 
     //*사망_____________________________________________________________________________________________________________________________

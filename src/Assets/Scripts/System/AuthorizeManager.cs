@@ -183,9 +183,12 @@ public class AuthorizeManager : MonoBehaviour
     {
         TextAsset asset = Resources.Load(path) as TextAsset;
         StringBuilder builder = new StringBuilder();
-        foreach (byte b in MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(asset.text)))
+        using (MD5 md5 = MD5.Create())
         {
-            builder.Append(b.ToString("x2"));
+            foreach (byte b in md5.ComputeHash(Encoding.UTF8.GetBytes(asset.text)))
+            {
+                builder.Append(b.ToString("x2"));
+            }
         }
         return builder.ToString();
     }

@@ -175,7 +175,7 @@ public class BraceletUIController : MonoBehaviour
 
 		string key = "Time Trial";
 		Dictionary<string, object> parameters = new Dictionary<string, object>();
-		parameters.Add ("Earned Gem Count - " + gemIndex, endAmount);
+		parameters.Add ("Earned Gem Count - " + gemIndex, earnedAmount);
 		Analytics.CustomEvent (key, parameters);
 	}
 	
