@@ -201,14 +201,11 @@ public class PlayerController : MonoBehaviour
         AudioManager.GetSharedInstance().PlayAudioSource("Jump");
         GameDataManager.AddAchievementCount(GameDataManager.AchievementID.Jump, 1);
         GameUIController._sharedInstance._questProgressUICtrl.QuestProgressUIOff();
-        //광고 버프 창은 첫 점프에 닫힘 (광고를 본 경우 이미 닫혀 있음)
+        //광고 버프 창은 첫 점프에 닫힘
         if (_isAdBuffUIOn)
         {
             _isAdBuffUIOn = false;
-            if (!_isXpBonus)
-            {
-                PlayUIController._sharedInstance.SetOnOffAdBuffUI(false);
-            }
+            PlayUIController._sharedInstance.SetOnOffAdBuffUI(false);
         }
     }
 
