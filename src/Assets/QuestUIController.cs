@@ -17,8 +17,6 @@ public class QuestUIController : MonoBehaviour
 
 	float _refreshTime = 0.5f;
 
-	static System.Action<bool> vv;
-
 	void Start()
 	{
 		_okButton.onClick.AddListener(delegate () {

@@ -17,8 +17,6 @@ public class EquipmentInfoManager : MonoBehaviour
 
     private static EquipmentInfoManager _sharedInstance;
 
-    private static Dictionary<string,int> qw;
-
     private Dictionary<string,string> _equipmentDataDictionary = new Dictionary<string, string>();
     public bool _isWeaponLoad;
     public bool _isArmorLoad;
