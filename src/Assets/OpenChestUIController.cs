@@ -569,7 +569,7 @@ public class OpenChestUIController : MonoBehaviour
 			_nextStatText[0].enabled = true;
 		}
 
-		if((int)equipmentType == (int)PlayerCostumeController.EquipmentType.Weapon)
+		if(equipmentType == PlayerCostumeController.EquipmentType.Weapon)
 		{
 			_statNameText[1].GetComponent<TextLocalizationController>().SetLocalizedText(Constants._statStringKey[(int)PlayerParameterController.StatType.IncreaseAttack]);
 		}

@@ -391,7 +391,7 @@ public class QuestUIController : MonoBehaviour
 				GameDataManager.SetQuestClearCount(index, 0);
 				GameDataManager.SetQuestRequiredCount(index, 1);
 				LocalizationManager.GetSharedInstance().SetLabelLocalization("QUEST_TITLE_" + 5, false, ref questTitleText);
-				string shrineNameStr = LocalizationManager.GetSharedInstance().GetLocalizedString(Constants._shrineNameKey[(int)shrineIndex]);
+				string shrineNameStr = LocalizationManager.GetSharedInstance().GetLocalizedString(Constants._shrineNameKey[shrineIndex]);
 				string str4 = LocalizationManager.GetSharedInstance().GetLocalizedString("QUEST_TEXT_" + 5);
 				str4 = str4.Replace("*Shrine_name", shrineNameStr);
 				questScriptText.text = str4;

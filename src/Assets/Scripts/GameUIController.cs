@@ -476,7 +476,7 @@ public class GameUIController : MonoBehaviour
 	// 타임 어택 랭킹 동기화 완료 콜백
     private void RequestRankCallback(List<WebProtocol.ToClient.GetTimeattackRank.Rank> rankList, int myRank, long rankSize)
     {
-		float per = ((float)myRank /(float)rankSize) * 100;		// 랭킹 퍼센트
+		float per = ((float)myRank /rankSize) * 100;		// 랭킹 퍼센트
 		int ceilPer = Mathf.CeilToInt(per);		// 정수단위 올림 처리
 		
 		if(myRank == 0)

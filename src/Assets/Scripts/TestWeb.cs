@@ -31,7 +31,7 @@ public class TestWeb : MonoBehaviour
     private bool Button(string title)
     {
         buttonCount++;
-        return GUI.Button(new Rect(this.begin.x + (float)(this.buttonCount - 1) * (this.size.x + this.gap.x), this.begin.y + (float)this.buttonLineCount * (this.size.y + this.gap.y), this.size.x, this.size.y), title);
+        return GUI.Button(new Rect(this.begin.x + (this.buttonCount - 1) * (this.size.x + this.gap.x), this.begin.y + this.buttonLineCount * (this.size.y + this.gap.y), this.size.x, this.size.y), title);
     }
 
     // Use this for initialization

@@ -63,7 +63,7 @@ public class TimeTrialRankUIController : MonoBehaviour
                 {
                     _myRankText.rectTransform.anchoredPosition = new Vector2(8f, 460f);
                     _percentageText.enabled = true;
-                    float percent = ((float)(myRank) / (float)(rankSize)) * 100f;
+                    float percent = ((float)myRank / rankSize) * 100f;
                     int roundPercent = Mathf.CeilToInt(percent);
 
                     _percentageText.text = "(" + roundPercent + "%)";
@@ -81,7 +81,7 @@ public class TimeTrialRankUIController : MonoBehaviour
                 if (i > 0)
                 {
 
-                    GameObject rankingObj = (GameObject)Instantiate(rankingItem);
+                    GameObject rankingObj = Instantiate(rankingItem);
                     rankingObj.transform.SetParent(rankingItem.transform.parent);
                     rankingObj.name = "RankingItem" + i;
                     rankingObj.transform.localScale = Vector3.one;
@@ -141,7 +141,7 @@ public class TimeTrialRankUIController : MonoBehaviour
         DateTime startDateTime = new DateTime(2016, 2, 3);
 
         //*** 표준시 서버 맞춤화 하기 위해
-        startDateTime = startDateTime.AddHours((double)-9);
+        startDateTime = startDateTime.AddHours(-9);
 
         while (DateTime.Compare(nowDateTime, startDateTime) == 1)
         {

@@ -571,7 +571,7 @@ public class GameManager : MonoBehaviour
             }
             //일정 거리를 진행되면 보스 포탈 생성
             int bossWaypointDistance = (int)GameDataManager.GetGameData(GameDataManager.GameDataID.WaypointPos) + (int)GameDataManager.GetGameData(GameDataManager.GameDataID.WaypointDistance);
-            if ((int)_gameMode == (int)(GameMode.Normal) && bossWaypointDistance == _currTargetIndex)
+            if (_gameMode == GameMode.Normal && bossWaypointDistance == _currTargetIndex)
             {
                 float nextDistance = GetNextDistance(_createdIndex, _currTargetIndex);
 

@@ -15,7 +15,7 @@ public class MonsterInfoUIController : MonoBehaviour {
     public Text _hpText;
 
     public void SetMonsterInfo(string name, int level, int maxHp, int hp) {
-        float hpRatio = (float)hp / (float)maxHp;
+        float hpRatio = (float)hp / maxHp;
         _healthGaugeImage.rectTransform.sizeDelta = new Vector2(138 * hpRatio, 12);
         _hpText.text = hp.ToString() + " / " + maxHp.ToString();
         _nameText.text = name;
