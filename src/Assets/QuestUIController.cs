@@ -294,13 +294,13 @@ public class QuestUIController : MonoBehaviour
 
 		GameUIController._sharedInstance.SetQuestNoti(activeQuestCount);
 
-		string str11 = LocalizationManager.GetSharedInstance().GetLocalizedString("QUEST_TEXT_STEPSTONE");
-		str11 = str11.Replace("*Number", GameDataManager.GetReachStepStoneQuestTargetIndex().ToString());
-		Text questTitleText11 = _questSlotUIObj[3].transform.Find("QuestProgressUI/QuestTitle").GetComponent<Text>();
-		LocalizationManager.GetSharedInstance().SetLabelLocalization("QUEST_TITLE_STEPSTONE", false, ref questTitleText11);
-		_questSlotUIObj[3].transform.Find("QuestProgressUI/QuestText").GetComponent<Text>().text = str11;
-		Text clearCountText11 = _questSlotUIObj[3].transform.Find("QuestProgressUI/ClearCountText").GetComponent<Text>();
-		clearCountText11.text = GameDataManager.GetBestScore() + " / " +
+		string stepStoneScrStr = LocalizationManager.GetSharedInstance().GetLocalizedString("QUEST_TEXT_STEPSTONE");
+		stepStoneScrStr = stepStoneScrStr.Replace("*Number", GameDataManager.GetReachStepStoneQuestTargetIndex().ToString());
+		Text stepStoneTitleText = _questSlotUIObj[3].transform.Find("QuestProgressUI/QuestTitle").GetComponent<Text>();
+		LocalizationManager.GetSharedInstance().SetLabelLocalization("QUEST_TITLE_STEPSTONE", false, ref stepStoneTitleText);
+		_questSlotUIObj[3].transform.Find("QuestProgressUI/QuestText").GetComponent<Text>().text = stepStoneScrStr;
+		Text stepStoneClearCountText = _questSlotUIObj[3].transform.Find("QuestProgressUI/ClearCountText").GetComponent<Text>();
+		stepStoneClearCountText.text = GameDataManager.GetBestScore() + " / " +
 			GameDataManager.GetReachStepStoneQuestTargetIndex();
 	}
 

@@ -246,7 +246,7 @@ public class PlayerCollisionController : MonoBehaviour
 					}
 
 					float dist = 1000;
-					int index2 = 0;
+					int nearestIndex = 0;
 
 					for (int index = 0; index < 6; ++index) {
 
@@ -254,13 +254,13 @@ public class PlayerCollisionController : MonoBehaviour
 						float dist2 = Vector3.Distance (outPoint, originPoint);
 
 						if (dist > dist2) {
-							index2 = index;
+							nearestIndex = index;
 							dist = dist2;
 						}
 					}
 
-					targetTile.GetComponent<WheelOfFortuneController> ().SetLandingState (index2 + 1);
-					_playerCtrl.LandingWheelOfFortune (index2 + 1);
+					targetTile.GetComponent<WheelOfFortuneController> ().SetLandingState (nearestIndex + 1);
+					_playerCtrl.LandingWheelOfFortune (nearestIndex + 1);
 				}
 
 

@@ -1025,16 +1025,16 @@ public class GameManager : MonoBehaviour
         TargetTileController lastNormalTile = null;
         for (int i = 0; i < _tileTransformList.Count; i++)
         {
-            TargetTileController index = _tileTransformList[i].GetComponent<TargetTileController>();
-            if (index._tileType == TargetTileController.TileType.Normal || index._tileType == TargetTileController.TileType.Waypoint || index._tileType == TargetTileController.TileType.TutorialEmptyTile)
+            TargetTileController tile = _tileTransformList[i].GetComponent<TargetTileController>();
+            if (tile._tileType == TargetTileController.TileType.Normal || tile._tileType == TargetTileController.TileType.Waypoint || tile._tileType == TargetTileController.TileType.TutorialEmptyTile)
             {
-                if (index._index > PlayerController._sharedInstance._currTileIndex)
+                if (tile._index > PlayerController._sharedInstance._currTileIndex)
                 {
-                    PlayerController._sharedInstance.SetNextTarget(index._monsterObj.transform);
+                    PlayerController._sharedInstance.SetNextTarget(tile._monsterObj.transform);
                     PlayerController._sharedInstance.SetWaitInput(isDelay);
                     if (lastNormalTile != null)
                     {
-                        CameraController._sharedInstance.SetWaitInputAngle(lastNormalTile._index == index._index ? lastNormalTile.transform : null);
+                        CameraController._sharedInstance.SetWaitInputAngle(lastNormalTile._index == tile._index ? lastNormalTile.transform : null);
                     }
                     else
                     {
@@ -1046,7 +1046,7 @@ public class GameManager : MonoBehaviour
             }
             else
             {
-                lastNormalTile = index;
+                lastNormalTile = tile;
             }
         }
 
@@ -1073,37 +1073,37 @@ public class GameManager : MonoBehaviour
         if (height < 400f)
         {
             int heightCount = (int)height / 100;            
-            int currGateNum = UnityEngine.Random.Range(1 + heightCount, 3 + heightCount);
-            _timeTrialGemCount[gemIndex] += currGateNum;
-            PlayerController._sharedInstance._getGemEffect.CreateGem(gemIndex, currGateNum, PlayUIController._sharedInstance._timeTrialGemImage[gemIndex].transform);
+            int gemAmount = UnityEngine.Random.Range(1 + heightCount, 3 + heightCount);
+            _timeTrialGemCount[gemIndex] += gemAmount;
+            PlayerController._sharedInstance._getGemEffect.CreateGem(gemIndex, gemAmount, PlayUIController._sharedInstance._timeTrialGemImage[gemIndex].transform);
 
             //보석 게임경험치 획득시 다른 보석 또한 추가 획득
             if (gemIndex == (int)GemType.Emerald)
             {
-                int rand = PlayerController._sharedInstance._paramCtrl._gemLevel[gemIndex] * 3;
-                if (UnityEngine.Random.Range(0, 100) < rand)
+                int extraGemChance = PlayerController._sharedInstance._paramCtrl._gemLevel[gemIndex] * 3;
+                if (UnityEngine.Random.Range(0, 100) < extraGemChance)
                 {
-                    int prob = UnityEngine.Random.Range(0, 5);
-                    _timeTrialGemCount[prob] += currGateNum;
-                    StartCoroutine(ExtraGemEffect(prob, currGateNum));
+                    int extraGemIndex = UnityEngine.Random.Range(0, 5);
+                    _timeTrialGemCount[extraGemIndex] += gemAmount;
+                    StartCoroutine(ExtraGemEffect(extraGemIndex, gemAmount));
                 }
             }
         }
         else
         {
-            int currGateNum = UnityEngine.Random.Range(5,7);
-            _timeTrialGemCount[gemIndex] += currGateNum;
-            PlayerController._sharedInstance._getGemEffect.CreateGem(gemIndex, currGateNum, PlayUIController._sharedInstance._timeTrialGemImage[gemIndex].transform);
+            int gemAmount = UnityEngine.Random.Range(5,7);
+            _timeTrialGemCount[gemIndex] += gemAmount;
+            PlayerController._sharedInstance._getGemEffect.CreateGem(gemIndex, gemAmount, PlayUIController._sharedInstance._timeTrialGemImage[gemIndex].transform);
 
             //보석 게임경험치 획득시 다른 보석 또한 추가 획득
             if (gemIndex == (int)GemType.Emerald)
             {
-                float rand = PlayerController._sharedInstance._paramCtrl._gemLevel[gemIndex] * 0.5f;
-                if (UnityEngine.Random.Range(0, 100) < rand)
+                float extraGemChance = PlayerController._sharedInstance._paramCtrl._gemLevel[gemIndex] * 0.5f;
+                if (UnityEngine.Random.Range(0, 100) < extraGemChance)
                 {
-                    int prob = UnityEngine.Random.Range(0, 5);
-                    _timeTrialGemCount[prob] += currGateNum;
-                    StartCoroutine(ExtraGemEffect(prob, currGateNum));
+                    int extraGemIndex = UnityEngine.Random.Range(0, 5);
+                    _timeTrialGemCount[extraGemIndex] += gemAmount;
+                    StartCoroutine(ExtraGemEffect(extraGemIndex, gemAmount));
                 }
             }
         }

@@ -46,9 +46,9 @@ public class LocalizationManager : MonoBehaviour
         }
     }
 
-    public void LoadLocalFont(int localCode)
+    public void LoadLocalFont(int localIndex)
     {
-        switch (localCode)
+        switch (localIndex)
         {
             //영어, 스페인어, 프랑스, 이탈리아
             case 0:

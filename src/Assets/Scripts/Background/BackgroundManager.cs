@@ -36,14 +36,14 @@ public class BackgroundManager : MonoBehaviour {
 		}
 
 		_backgroundTheme = theme;
-		GameObject boss = null;
+		GameObject startPlatform = null;
 
 		switch(theme)
 		{
 		case BackgroundTheme.Forest:
-			boss = (GameObject)Instantiate (Resources.Load ("Prefab/Background/Forest/Forest_Platform"));
-			boss.GetComponent<Collider>().enabled = false;
-			boss.transform.position = new Vector3 (-15f, -12, -15.3f);
+			startPlatform = (GameObject)Instantiate (Resources.Load ("Prefab/Background/Forest/Forest_Platform"));
+			startPlatform.GetComponent<Collider>().enabled = false;
+			startPlatform.transform.position = new Vector3 (-15f, -12, -15.3f);
 
 			for (int i = 0; i < 4; i++) {
 				GameObject localBackground = (GameObject)Instantiate (Resources.Load ("Prefab/Background/Forest/Forest_Repeat"));
@@ -90,7 +90,7 @@ public class BackgroundManager : MonoBehaviour {
 		RenderSettings.ambientGroundColor = _environmentManager._themeEnv [t]._ambientGroundColor;
 		RenderSettings.ambientIntensity = _environmentManager._themeEnv [t]._ambientIntensity;
 
-		return boss;
+		return startPlatform;
 	}
 
 	public void SetEnvironmentLightOnOff(bool isOn)

@@ -184,16 +184,16 @@ public class EquipmentInfoManager : MonoBehaviour
                 {
                     if( statType == PlayerParameterController.StatType.Attack )
                     {
-                        float batteLevelTenValue = 0;
-                        batteLevelTenValue = float.Parse(_equipmentDataDictionary[equipmentType.ToString()+equipmentIndex+statString+"_"+9]);
-                        return (batteLevelTenValue + (equipmentLevel - 10) * 10);
+                        float weaponLevelTenValue = 0;
+                        weaponLevelTenValue = float.Parse(_equipmentDataDictionary[equipmentType.ToString()+equipmentIndex+statString+"_"+9]);
+                        return (weaponLevelTenValue + (equipmentLevel - 10) * 10);
                     }
                 }
                 else if( statType == PlayerParameterController.StatType.Health)
                 {
-                    float helmLevelTenValue = 0;
-                    helmLevelTenValue = float.Parse(_equipmentDataDictionary[equipmentType.ToString()+equipmentIndex+statString+"_"+9]);
-                    return (helmLevelTenValue + (equipmentLevel - 10) * 10);
+                    float armorLevelTenValue = 0;
+                    armorLevelTenValue = float.Parse(_equipmentDataDictionary[equipmentType.ToString()+equipmentIndex+statString+"_"+9]);
+                    return (armorLevelTenValue + (equipmentLevel - 10) * 10);
                 }
 
                 equipmentLevel = 10;
