@@ -587,7 +587,7 @@ public class OpenChestUIController : MonoBehaviour
 		}
 
 		int statIndex = 1;
-		for(int i = 0; i < 9; i++)
+		for(int i = 0; i < (int)PlayerParameterController.StatType.TotalStat; i++)
 		{
 			float amount = EquipmentInfoManager.GetSharedInstance().GetEquipmentInfo(equipmentType, index, level, (PlayerParameterController.StatType)i);
 			float nextAmount = EquipmentInfoManager.GetSharedInstance().GetEquipmentInfo(equipmentType, index, level + 1, (PlayerParameterController.StatType)i);

@@ -78,7 +78,7 @@ public class PlayerParameterController : MonoBehaviour
 			_statistics[i] = Constants._defaultStat[i];
 			if(i < 3)
 			{
-				int statPointBase = 20;
+				int statPointBase = (int)GameDataManager.GameDataID.HealthPoint;
 				_statPoint[i] = (int)GameDataManager.GetGameData((GameDataManager.GameDataID)(statPointBase + i));
 				_pointPlusStat[i] = _statPoint[i] * Constants._statIncreaseValue[i];
 				_statistics[i] += _pointPlusStat[i];
