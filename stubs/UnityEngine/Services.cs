@@ -34,7 +34,7 @@ namespace UnityEngine
                 case ".wav": case ".mp3": case ".ogg":
                     asset = new AudioClip { length = 1f }; break;
                 case ".png": case ".jpg":
-                    asset = wanted == typeof(Sprite) ? new Sprite() : (Object)new Texture2D(); break;
+                    asset = wanted == typeof(Sprite) ? new Sprite() : new Texture2D(); break;
                 case ".ttf": case ".otf":
                     asset = new Font(); break;
                 case ".prefab":
